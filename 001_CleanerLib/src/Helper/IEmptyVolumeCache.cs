@@ -8,16 +8,16 @@ namespace Cleaner.Lib.Helper
   /// </summary>
   [Guid("02b7e3ba-4db3-11d2-b2d9-00c04f8eec8c")]
   [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-  public interface IEmptyVolumeCache2
+  public interface IEmptyVolumeCache
   {
     /// <summary>
     /// Returns an HRESULT instead of throwing; flags is read and written back by the handler.
     /// </summary>
-    int Initialize(nuint hkey, [MarshalAs(UnmanagedType.LPWStr)] string volume, [MarshalAs(UnmanagedType.LPWStr)] out string displayName, [MarshalAs(UnmanagedType.LPWStr)] out string description, ref uint flags);
+    int Initialize(System.IntPtr hkey, [MarshalAs(UnmanagedType.LPWStr)] string volume, [MarshalAs(UnmanagedType.LPWStr)] out string displayName, [MarshalAs(UnmanagedType.LPWStr)] out string description, ref EmptyVolumeCacheFlags flags);
 
-    int GetSpaceUsed(out long spaceUsed, nint callback);
+    int GetSpaceUsed(out long spaceUsed, IEmptyVolumeCacheCallBack callback);
 
-    int Purge(long spaceUsed, nint volumeCacheCallBack);
+    int Purge(long spaceUsed, IEmptyVolumeCacheCallBack volumeCacheCallBack);
 
     int ShowProperties();
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Security.AccessControl;
+using System.Text;
 
 namespace Cleaner.Lib.Helper
 {
@@ -49,6 +50,9 @@ namespace Cleaner.Lib.Helper
         /// </summary>
         public static RegistryKey OpenSubKey(RegistryKey parentKey, string subKeyName, RegWow64Options options = RegWow64Options.None, RegistryRights rights = RegistryRights.ReadKey)
         {
+            if (IsMono)
+                return parentKey?.OpenSubKey(ViewPath(parentKey, subKeyName, options), ((int)rights & (int)RegistryRights.WriteKey) > 0);
+
             // A null parent yields null instead of an exception, and so does a parent whose handle
             // is zero.
             if (parentKey == null || GetRegistryKeyHandle(parentKey) == IntPtr.Zero)
@@ -68,6 +72,9 @@ namespace Cleaner.Lib.Helper
 
         public static IntPtr GetRegistryKeyHandle(RegistryKey registryKey)
         {
+            if (IsMono)
+                return MonoKeyHandle(registryKey);
+
             // Reads the non-public "hkey" field by reflection. The raw handle stays valid only
             // while registryKey remains open.
             return ((SafeHandle)typeof(RegistryKey).GetField("hkey", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(registryKey)).DangerousGetHandle();
@@ -101,6 +108,9 @@ namespace Cleaner.Lib.Helper
             int type;
             var buffer = new byte[bufferSize];
 
+            if (IsMono)
+                return MonoQueryValue(key, name);
+
             var handle = GetRegistryKeyHandle(key);
             var result = RegQueryValueEx(handle, name, IntPtr.Zero, out type, buffer, ref bufferSize);
 
@@ -120,5 +130,72 @@ namespace Cleaner.Lib.Helper
             Marshal.ThrowExceptionForHR(result);
             return null;
         }
+    
+        #region Mono
+        /// <summary>
+        /// Mono keeps its own registry store and has no advapi32 handles behind its keys.
+        /// </summary>
+        public static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
+
+        /// <summary>
+        /// Mono's store has one view: the 32-bit view of a hive's Software (or HKCR) is its
+        /// Wow6432Node, where Windows keeps it.
+        /// </summary>
+        private static string ViewPath(RegistryKey parentKey, string subKeyName, RegWow64Options options)
+        {
+            if (options != RegWow64Options.KEY_WOW64_32KEY || subKeyName.IndexOf("Wow6432Node", StringComparison.OrdinalIgnoreCase) >= 0)
+                return subKeyName;
+            if (parentKey.Name == "HKEY_CLASSES_ROOT")
+                return @"Wow6432Node\" + subKeyName;
+            if (parentKey.Name == "HKEY_LOCAL_MACHINE")
+                return new Task.RegistryInfo(@"HKLM\" + subKeyName, options).KeyPhysical;
+            return subKeyName;
+        }
+
+        /// <summary>
+        /// A handle that advapi32's RegOpenKeyEx gives for the key's path; the hive handles stand
+        /// for the roots.
+        /// </summary>
+        private static IntPtr MonoKeyHandle(RegistryKey registryKey)
+        {
+            var parts = registryKey.Name.Split(new[] { '\\' }, 2);
+            IntPtr root;
+            switch (parts[0])
+            {
+                case "HKEY_LOCAL_MACHINE": root = HKEY_LOCAL_MACHINE; break;
+                case "HKEY_CURRENT_USER": root = HKEY_CURRENT_USER; break;
+                case "HKEY_CLASSES_ROOT": root = HKEY_CLASSES_ROOT; break;
+                case "HKEY_USERS": root = HKEY_USERS; break;
+                default: root = HKEY_CURRENT_CONFIG; break;
+            }
+            if (parts.Length == 1)
+                return root;
+            return RegOpenKeyEx(root, parts[1], 0, (int)RegistryRights.ReadKey, out IntPtr handle) == 0 ? handle : IntPtr.Zero;
+        }
+
+        /// <summary>
+        /// The value's raw bytes in the layout Windows stores them: UTF-16 text ending in a zero
+        /// character, little-endian numbers.
+        /// </summary>
+        private static RegistryValue MonoQueryValue(RegistryKey key, string name)
+        {
+            var data = key.GetValue(name, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
+            if (data == null)
+                return null;
+
+            int type;
+            byte[] bytes;
+            switch (key.GetValueKind(name))
+            {
+                case RegistryValueKind.String: type = 1; bytes = Encoding.Unicode.GetBytes((string)data + "\0"); break;
+                case RegistryValueKind.ExpandString: type = 2; bytes = Encoding.Unicode.GetBytes((string)data + "\0"); break;
+                case RegistryValueKind.DWord: type = 4; bytes = BitConverter.GetBytes((int)data); break;
+                case RegistryValueKind.QWord: type = 11; bytes = BitConverter.GetBytes((long)data); break;
+                case RegistryValueKind.MultiString: type = 7; bytes = Encoding.Unicode.GetBytes(string.Concat(((string[])data).Select(v => v + "\0")) + "\0"); break;
+                default: type = 3; bytes = (byte[])data; break;
+            }
+            return new RegistryValue { Type = type, Value = bytes, Name = name };
+        }
+        #endregion
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 
 using Cleaner.Lib.Helper;
+using Cleaner.Lib.Helper.SecureDelete;
 using System.ComponentModel;
 
 namespace Cleaner.Lib.Task.Custom
@@ -48,7 +49,7 @@ namespace Cleaner.Lib.Task.Custom
 		/// </summary>
 		public IEnumerable<TaskResult> Analyze(Task task)
 		{
-			string[] drives = ServiceLocator.Settings.FreeSpaceDrives != null ? ServiceLocator.Settings.FreeSpaceDrives.ToArray() : new string[]{Path.GetPathRoot(Environment.SystemDirectory)};
+			string[] drives = ServiceLocator.Settings.FreeSpaceDrives != null ? ServiceLocator.Settings.FreeSpaceDrives.ToArray() : new string[]{Path.GetPathRoot(KnownFolder.GetKnownFolder("System"))};
 			
 			foreach (string drive in drives)
 			{

@@ -18,7 +18,7 @@ namespace Cleaner.Lib.Task.Custom
 	public class ThumbnailCacheTask : ICustomTask
 	{
 		const string thumbnailCacheKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Explorer\VolumeCaches\Thumbnail Cache";
-		const uint KEY_READ = 0x20019;
+		const int KEY_READ = 0x20019;
 
 		public static long Clear(bool purge)
 		{
@@ -57,7 +57,7 @@ namespace Cleaner.Lib.Task.Custom
 					string displayName, description;
 					EmptyVolumeCacheFlags flags = 0;
 					// The volume given is the root of the drive holding the system folder.
-					result = cache.Initialize(handle, Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System)), out displayName, out description, ref flags);
+					result = cache.Initialize(handle, Path.GetPathRoot(KnownFolder.GetKnownFolder("System")), out displayName, out description, ref flags);
 					
 					if (result == 0)
 					{

@@ -4,7 +4,6 @@ using Microsoft.Win32;
 using Cleaner.Lib.Helper;
 using System.IO;
 using System.Security.AccessControl;
-using Cleaner.Lib.Res;
 
 namespace Cleaner.Lib.Task.Custom.RegistryTasks
 {

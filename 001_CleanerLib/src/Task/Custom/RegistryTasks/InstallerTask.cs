@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using Cleaner.Lib.Helper;
 using Microsoft.Win32;
-using Cleaner.Lib.Res;
 using System.Security.AccessControl;
 
 namespace Cleaner.Lib.Task.Custom.RegistryTasks

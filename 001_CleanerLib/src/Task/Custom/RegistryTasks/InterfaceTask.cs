@@ -4,7 +4,6 @@ using System.Text;
 using Microsoft.Win32;
 using Cleaner.Lib.Helper;
 using System.Text.RegularExpressions;
-using Cleaner.Lib.Res;
 using System.Security.AccessControl;
 
 namespace Cleaner.Lib.Task.Custom.RegistryTasks

@@ -5,7 +5,6 @@ using Microsoft.Win32;
 using Cleaner.Lib.Helper;
 using System.Text.RegularExpressions;
 using System.IO;
-using Cleaner.Lib.Res;
 using System.Security.AccessControl;
 
 namespace Cleaner.Lib.Task.Custom.RegistryTasks

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Text;
 using Cleaner.Lib.Helper;
-using Cleaner.Lib.Res;
 using Microsoft.Win32;
 using System.Security.AccessControl;
 

@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Cleaner.Lib.Helper;
+
+namespace Cleaner.Lib.Task.Custom.RegistryTasks
+{
+    /// <summary>
+    /// Finds the remembered order of Start menu folders that no longer exist.
+    /// </summary>
+    public class StartMenuOrderTask : ICustomTask
+    {
+        private const string MenuOrderKey = @"HKCU\Software\Microsoft\Windows\CurrentVersion\Explorer\MenuOrder\Start Menu2\Programs";
+
+        public IEnumerable<TaskResult> Analyze(Task task)
+        {
+            var folders = new[] { KnownFolder.GetKnownFolder("Programs"), KnownFolder.GetKnownFolder("CommonPrograms") }.Where(f => f != null).ToArray();
+            return new RegistryInfo(MenuOrderKey).GetSubKeyNames(RegistryHelper.RegWow64Options.KEY_WOW64_64KEY)
+                .Where(name => !folders.Any(f => Directory.Exists(Path.Combine(f, name))))
+                .Select(name => new StartMenuOrderTaskResult { Task = task, Info = new RegistryInfo(MenuOrderKey + @"\" + name) })
+                .ToList<TaskResult>();
+        }
+    }
+}
