@@ -15,6 +15,7 @@ using Cleaner.Lib.Localization;
 using Cleaner.Lib.Task;
 using Cleaner.Win.Crash;
 using Task = Cleaner.Lib.Task.Task;
+using Assembly = System.Reflection.Assembly;
 
 namespace Cleaner.Win
 {

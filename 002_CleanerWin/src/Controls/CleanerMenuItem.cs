@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Cleaner.Lib.Helper;
-using Cleaner.Lib.Managers;
 
 namespace Cleaner.Win.Controls
 {
