@@ -3,7 +3,7 @@ using System.Web.Script.Serialization;
 namespace Cleaner.Lib.Config
 {
     /// <summary>
-    /// Writes objects as configuration text and reads them back through the Parser.
+    /// Writes objects as configuration text and reads them back; the Parser reads untyped text.
     /// </summary>
     public class ConfigSerializer
     {
@@ -16,7 +16,7 @@ namespace Cleaner.Lib.Config
 
         public T Deserialize<T>(string text)
         {
-            return new JavaScriptSerializer().ConvertToType<T>(Parser.Parse(text));
+            return new JavaScriptSerializer().Deserialize<T>(text);
         }
     }
 }
