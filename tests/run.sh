@@ -18,7 +18,7 @@ if [ -z "$DISPLAY" ]; then
 fi
 cd tests/Cleaner.Tests/bin/Debug/net48
 set +e
-mono "$runner" Cleaner.Tests.dll -parallel none "$@" | tee "$CLEANER_ROOT/xunit.log"
+mono "$runner" Cleaner.Tests.dll -noshadow -parallel none "$@" | tee "$CLEANER_ROOT/xunit.log"
 status=${PIPESTATUS[0]}
 [ -n "$xvfb" ] && kill "$xvfb"
 total=$(sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p' "$CLEANER_ROOT/xunit.log" | tail -1)

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Windows.Forms;
 using Cleaner.Lib.Config;
 using Cleaner.Lib.Helper;
 using Cleaner.Lib.Localization;
@@ -56,16 +57,24 @@ namespace Cleaner.Tests
 
         /// <summary>
         /// Runs the tasks through the executor as the program does, in analyze or clean mode,
-        /// and waits for it to complete.
+        /// with its progress delivered on this thread's message loop, and waits for it to
+        /// complete.
         /// </summary>
         public static void Run(bool execute, params Task[] tasks)
         {
-            var done = new ManualResetEventSlim();
-            EventHandler completed = (s, e) => done.Set();
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            bool done = false;
+            EventHandler completed = (s, e) => done = true;
             ServiceLocator.TaskExecutor.Completed += completed;
             ServiceLocator.TaskExecutor.Start(tasks, execute);
-            Assert.True(done.Wait(TimeSpan.FromMinutes(2)));
+            var deadline = DateTime.Now.AddMinutes(2);
+            while (!done && DateTime.Now < deadline)
+            {
+                Application.DoEvents();
+                Thread.Sleep(5);
+            }
             ServiceLocator.TaskExecutor.Completed -= completed;
+            Assert.True(done);
         }
 
         public static TaskGroup Group(string name = "Group")

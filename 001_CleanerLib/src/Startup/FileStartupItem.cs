@@ -66,9 +66,9 @@ namespace Cleaner.Lib.Startup
                 return;
             }
 
-            // Backslashes are replaced with '^' because a registry subkey name cannot contain '\'.
-            // For example C:\X\a.lnk becomes C:^X^a.lnk.
-            var configKey = new RegistryInfo(@"HKLM\SOFTWARE\Microsoft\Shared Tools\MSConfig\startupfolder\" + Path.Replace('\\', '^'), RegistryHelper.RegWow64Options.None);
+            // Separators are replaced with '^' because a registry subkey name cannot contain '\'
+            // (nor '/' in Mono's registry store). For example C:\X\a.lnk becomes C:^X^a.lnk.
+            var configKey = new RegistryInfo(@"HKLM\SOFTWARE\Microsoft\Shared Tools\MSConfig\startupfolder\" + Path.Replace('\\', '^').Replace('/', '^'), RegistryHelper.RegWow64Options.None);
 
             if (configKey.Exists)
             {
@@ -100,7 +100,7 @@ namespace Cleaner.Lib.Startup
             {
                 if (rk != null)
                 {
-                    var msConfigKey = rk.CreateSubKey(@"Shared Tools\MSConfig\startupfolder\" + Path.Replace('\\', '^'));
+                    var msConfigKey = rk.CreateSubKey(@"Shared Tools\MSConfig\startupfolder\" + Path.Replace('\\', '^').Replace('/', '^'));
                     var date = DateTime.Now;
                     msConfigKey.SetValue("YEAR", date.Year);
                     msConfigKey.SetValue("MONTH", date.Month);

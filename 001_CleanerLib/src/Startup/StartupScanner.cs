@@ -199,7 +199,7 @@ namespace Cleaner.Lib.Startup
                                                           Name = item.Name,
                                                           Path = item.FullName,
                                                           Icon = shortcut.IconPath,
-                                                          Backup = @"C:\Windows\pss\" + item.Name + "." + candidatePath.Key
+                                                          Backup = Path.Combine(KnownFolder.GetKnownFolder("Windows"), "pss", item.Name + "." + candidatePath.Key)
                                                       };
 
                             autostarts.Add(BuildStartupItem(fileStartupItem, path));

@@ -31,7 +31,7 @@ namespace Cleaner.Lib.Task.Custom
                             {
                                 // Each match becomes a registry result naming this one value, so
                                 // clearing removes only that value and not the whole key.
-                                var info = new RegistryInfo(LastVisitedKeyName, valueName, RegistryHelper.RegWow64Options.None);
+                                var info = new RegistryInfo(@"HKCU\" + LastVisitedKeyName, valueName, RegistryHelper.RegWow64Options.None);
                                 yield return new RegistryTaskResult { Description = info.ToString(), Task = task, Info = info, };
                             }
                         }
