@@ -17,12 +17,15 @@ if [ -z "$DISPLAY" ]; then
     sleep 1
 fi
 cd tests/Cleaner.Tests/bin/Debug/net48
+# The runner runs from the tests' folder, so that the program's folder is the tests' folder.
+cp "$(dirname "$runner")"/* .
 set +e
-mono "$runner" Cleaner.Tests.dll -noshadow -parallel none "$@" | tee "$CLEANER_ROOT/xunit.log"
+mono xunit.console.exe Cleaner.Tests.dll -noappdomain -parallel none "$@" | tee "$CLEANER_ROOT/xunit.log"
 status=${PIPESTATUS[0]}
 [ -n "$xvfb" ] && kill "$xvfb"
 total=$(sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p' "$CLEANER_ROOT/xunit.log" | tail -1)
 set -- $total
 echo "$(( ${1:-0} - ${3:-0} - ${4:-0} )) passed, $(( ${2:-0} + ${3:-0} )) failed"
 rm -rf "$CLEANER_ROOT"
+[ -n "$total" ] || { echo "The test run did not finish." >&2; exit 1; }
 exit $status

@@ -153,6 +153,8 @@ namespace Cleaner.Win.Clean
 
 			var tabPages = Model.Tabs.Select(t => new TaskAreaTabPage(t.Key, t.Value)).ToArray();
 
+			// BeginInvoke needs a window to post to, and the form may not have made one yet.
+			SpinWait.SpinUntil(() => FindForm()?.IsHandleCreated == true);
 			BeginInvoke(new Action(() =>
 			{
 				TaskAreaTabControl.SuspendLayout();
