@@ -100,6 +100,7 @@ namespace Cleaner.Tests
             TestEnvironment.Run(false, task);
             var found = ServiceLocator.TaskExecutor.Results[task].OfType<FileSystemTaskResult>().Select(r => r.Info.FullName).OrderBy(p => p);
             Assert.Equal(new[] { old, nested }, found);
+            Assert.Equal(8, ServiceLocator.TaskExecutor.Results[task].Sum(r => r.Size));
             Assert.True(File.Exists(old));
 
             TestEnvironment.Run(true, task);

@@ -333,6 +333,7 @@ namespace Cleaner.Lib.Task
                     Info = f,
                     Task = task,
                     Description = glob.ToString(),
+                    Size = f is FileInfo file ? file.Length : 0,
                 };
         }
 

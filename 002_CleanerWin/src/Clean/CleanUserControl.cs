@@ -222,6 +222,8 @@ namespace Cleaner.Win.Clean
 			this.RightBottomPanel.Controls.Add(this.AnalyzeButton);
 			this.RightBottomPanel.Controls.Add(this.CleanButton);
 			this.RightBottomPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
+			// Mono's layout shrinks an auto-sized panel to nothing around bottom-anchored buttons.
+			this.RightBottomPanel.MinimumSize = new System.Drawing.Size(0, 29);
 			this.RightBottomPanel.Location = new System.Drawing.Point(183, 514);
 			this.RightBottomPanel.Name = "RightBottomPanel";
 			this.RightBottomPanel.Size = new System.Drawing.Size(631, 29);

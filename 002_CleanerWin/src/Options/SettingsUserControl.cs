@@ -344,7 +344,7 @@ namespace Cleaner.Win.Options
                 }
                 else
                 {
-                    Checked = Path.GetPathRoot(Environment.SystemDirectory).Equals(drive.Name, StringComparison.OrdinalIgnoreCase);
+                    Checked = Path.GetPathRoot(KnownFolder.GetKnownFolder("System")).Equals(drive.Name, StringComparison.OrdinalIgnoreCase);
                 }
             }
         }
