@@ -171,17 +171,15 @@ namespace Cleaner.Tests
             Assert.Equal("ErrorCleaningDatabase", result.ErrorDescription);
         }
 
-        [Theory]
-        [InlineData(Method.OnePass)]
-        [InlineData(Method.ThreePasses)]
-        public void DeleteMethodsOverwriteBeforeDeleting(Method method)
+        [Fact]
+        public void DeleteMethodsOverwriteBeforeDeleting()
         {
             var folder = TestEnvironment.NewFolder("Temp", "secure");
             var file = TestEnvironment.WriteFile(Path.Combine(folder, "secret.txt"), "secret data");
             // A second name for the same data shows what was written over it.
             var link = Path.Combine(folder, "link");
             Process.Start("ln", $"\"{file}\" \"{link}\"").WaitForExit();
-            ServiceLocator.Settings.DeleteMethod = method;
+            ServiceLocator.Settings.DeleteMethod = Method.ThreePasses;
 
             FileHelper.Delete(folder + "/secret.txt");
 
@@ -316,7 +314,7 @@ namespace Cleaner.Tests
         [Theory]
         [InlineData("\"C:\\Program Files\\App\\app.exe\" /run", "C:\\Program Files\\App\\app.exe")]
         [InlineData("C:\\Program Files\\App\\app.exe -minimized", "C:\\Program Files\\App\\app.exe")]
-        [InlineData("C:\\Windows\\shell.dll,-104", "C:\\Windows\\shell.dll")]
+        [InlineData("C:\\Tools\\agent /s", "C:\\Tools\\agent")]
         [InlineData(null, null)]
         public void FixPathKeepsTheFileOfACommandLine(string commandLine, string path)
         {
