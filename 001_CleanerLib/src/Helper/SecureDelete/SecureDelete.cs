@@ -35,21 +35,25 @@ namespace Cleaner.Lib.Helper.SecureDelete
         public void DeleteFile(string path, Method method)
         {
             File.SetAttributes(path, FileAttributes.Normal);
-            using (var stream = new FileStream(path, FileMode.Open, FileAccess.Write, FileShare.None))
-            {
-                long length = stream.Length;
-                for (int pass = 0; pass < (int)method; pass++)
-                {
-                    var data = PassData(pass);
-                    stream.Position = 0;
-                    for (long written = 0; written < length; written += data.Length)
-                        stream.Write(data, 0, (int)Math.Min(data.Length, length - written));
-                    stream.Flush(true);
-                }
-            }
+            for (int pass = 0; pass < (int)method; pass++)
+                Overwrite(path, PassData(pass));
             var renamed = Path.Combine(Path.GetDirectoryName(path), Guid.NewGuid().ToString("N"));
             File.Move(path, renamed);
             File.Delete(renamed);
+        }
+
+        /// <summary>
+        /// Writes the data over the whole length of the file, to the disk.
+        /// </summary>
+        private static void Overwrite(string path, byte[] data)
+        {
+            using (var stream = new FileStream(path, FileMode.Open, FileAccess.Write, FileShare.None))
+            {
+                long length = stream.Length;
+                for (long written = 0; written < length; written += data.Length)
+                    stream.Write(data, 0, (int)Math.Min(data.Length, length - written));
+                stream.Flush(true);
+            }
         }
 
         /// <summary>
@@ -69,14 +73,7 @@ namespace Cleaner.Lib.Helper.SecureDelete
                     if (pass == 0)
                         Fill(folder, files, data);
                     else
-                        foreach (var file in files)
-                            using (var stream = new FileStream(file, FileMode.Open, FileAccess.Write))
-                            {
-                                long length = stream.Length;
-                                for (long written = 0; written < length; written += data.Length)
-                                    stream.Write(data, 0, (int)Math.Min(data.Length, length - written));
-                                stream.Flush(true);
-                            }
+                        files.ForEach(file => Overwrite(file, data));
                 }
             }
             finally
