@@ -105,6 +105,27 @@ namespace Cleaner.Tests
             Assert.Null(Registry.CurrentUser.OpenSubKey(intelliForms + "Storage2"));
         }
 
+        private static void Sta(Action action)
+        {
+            var thread = new Thread(() => action());
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+        }
+
+        [Fact]
+        public void ClipboardIsOfferedWhileItHoldsSomethingAndCleared()
+        {
+            var task = BuiltIn("Windows", "System", "Clipboard");
+            Sta(() => System.Windows.Forms.Clipboard.SetText("copied secret"));
+
+            Assert.IsType<ClipboardTaskResult>(RunOne(false, task));
+            Assert.False(RunOne(true, task).Error);
+            string text = null;
+            Sta(() => text = System.Windows.Forms.Clipboard.GetText());
+            Assert.Equal("", text);
+        }
+
         [Fact]
         public void RestorePointsAreListedAndDeleted()
         {
