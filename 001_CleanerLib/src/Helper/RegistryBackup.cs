@@ -1,7 +1,6 @@
-using System.Linq;
+using System.Collections.Generic;
 using System.Security.AccessControl;
 using System.Text;
-using System.Text.RegularExpressions;
 using Cleaner.Lib.Task;
 using Microsoft.Win32;
 
@@ -25,35 +24,26 @@ namespace Cleaner.Lib.Helper
                     return "";
 
                 if (info.Val == null)
-                    Backup(key, info.Base.Name + "\\" + info.KeyPhysical, sb);
+                    Backup(key, info.FullKeyPhysical, key.GetValueNames(), true, sb);
                 else
-                {
-                    var names = key.GetValueNames().AsEnumerable();
-                    if (Glob.RegexSpecialChars.Any(c => info.Val.Contains(c)))
-                        names = names.Where(n => Regex.IsMatch(n, Glob.GlobToRegex(info.Val)));
-                    else
-                        names = names.Where(n => n == info.Val);
-
-                    sb.AppendLine("[" + info.Base.Name + "\\" + info.KeyPhysical + "]");
-                    foreach (var name in names)
-                        sb.AppendLine(key.QueryValue(name).ToString());
-                    sb.AppendLine();
-                }
+                    Backup(key, info.FullKeyPhysical, info.MatchingValueNames(key.GetValueNames()), false, sb);
             }
             return sb.ToString();
         }
 
-        private static void Backup(RegistryKey key, string path, StringBuilder sb)
+        private static void Backup(RegistryKey key, string path, IEnumerable<string> valueNames, bool withSubKeys, StringBuilder sb)
         {
             sb.AppendLine("[" + path + "]");
-            foreach (var name in key.GetValueNames())
+            foreach (var name in valueNames)
                 sb.AppendLine(key.QueryValue(name).ToString());
             sb.AppendLine();
 
+            if (!withSubKeys)
+                return;
             foreach (var subKeyName in key.GetSubKeyNames())
                 using (var subKey = RegistryHelper.OpenSubKey(key, subKeyName, RegistryHelper.RegWow64Options.None, RegistryRights.ReadKey))
                     if (subKey != null)
-                        Backup(subKey, path + "\\" + subKeyName, sb);
+                        Backup(subKey, path + "\\" + subKeyName, subKey.GetValueNames(), true, sb);
         }
     }
 }

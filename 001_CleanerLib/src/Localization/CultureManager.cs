@@ -15,7 +15,6 @@ namespace Cleaner.Lib.Localization
     public class CultureManager : ICultureManager
     {
         private const string DefaultCulture = "en";
-        private readonly string _baseName;
         private readonly Dictionary<string, Dictionary<string, string>> _strings = new Dictionary<string, Dictionary<string, string>>();
         private string _currentCulture;
 
@@ -23,7 +22,6 @@ namespace Cleaner.Lib.Localization
 
         public CultureManager(string baseName)
         {
-            _baseName = baseName;
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic))
                 foreach (var name in assembly.GetManifestResourceNames().Where(n => n.StartsWith(baseName + ".") && n.EndsWith(".txt")))
                     using (var reader = new StreamReader(assembly.GetManifestResourceStream(name)))
@@ -66,9 +64,8 @@ namespace Cleaner.Lib.Localization
         /// </summary>
         public string GetString(string key)
         {
-            string value = null;
             foreach (var culture in new[] { _currentCulture, DefaultCulture })
-                if (_strings.TryGetValue(culture, out var strings) && strings.TryGetValue(key, out value))
+                if (_strings.TryGetValue(culture, out var strings) && strings.TryGetValue(key, out var value))
                     return value;
             return null;
         }

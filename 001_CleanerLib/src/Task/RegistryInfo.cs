@@ -262,6 +262,20 @@ namespace Cleaner.Lib.Task
 			}
 		}
 
+		/// <summary>
+		/// The names among valueNames that Val stands for: a value name with pattern characters is
+		/// treated as a glob and may match several values; otherwise only an exact match counts.
+		/// </summary>
+		public IEnumerable<string> MatchingValueNames(IEnumerable<string> valueNames)
+		{
+			if (Glob.RegexSpecialChars.Any(c => Val.Contains(c)))
+			{
+				var regex = new Regex(Glob.GlobToRegex(Val));
+				return valueNames.Where(n => regex.IsMatch(n));
+			}
+			return valueNames.Where(n => n == Val);
+		}
+
 		private void Delete(RegistryHelper.RegWow64Options option)
 		{
 			try
@@ -294,22 +308,9 @@ namespace Cleaner.Lib.Task
 					{
 						if (k == null) return;
 
-						IEnumerable<string> valueNames = k.GetValueNames();
-
-						// A value name with pattern characters is treated as a glob and may delete
-						// several values; otherwise only an exact match is deleted.
-						if (Glob.RegexSpecialChars.Any(c => Val.Contains(c)))
-						{
-							var regex = new Regex(Glob.GlobToRegex(Val));
-							// Names are read up front into an array, so deleting while iterating
-							// does not change the enumeration.
-							valueNames = valueNames.Where(n => regex.IsMatch(n));
-						}
-						else
-						{
-							valueNames = valueNames.Where(n => n == Val);
-						}
-						foreach (var name in valueNames)
+						// Names are read up front into an array, so deleting while iterating
+						// does not change the enumeration.
+						foreach (var name in MatchingValueNames(k.GetValueNames()))
 						{
 							k.DeleteValue(name);
 						}
