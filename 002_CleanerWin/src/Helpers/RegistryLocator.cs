@@ -17,7 +17,7 @@ namespace Cleaner.Win.Helpers
         {
             var info = new RegistryInfo(key);
             using (var regeditKey = Registry.CurrentUser.CreateSubKey(RegeditKey))
-                regeditKey.SetValue("LastKey", @"Computer\" + info.Base.Name + @"\" + info.KeyPhysical);
+                regeditKey.SetValue("LastKey", @"Computer\" + info.FullKeyPhysical);
 
             foreach (var process in Process.GetProcessesByName("regedit"))
             {
