@@ -36,6 +36,8 @@ done
 : "${RestorePoints:=$CLEANER_ROOT/System Volume Information/restorepoints.txt}"
 export MONO_REGISTRY_PATH DnsCache RestorePoints MONO_IOMAP=all
 mkdir -p "$(dirname "$RestorePoints")" "$HOME/.mono/registry/CurrentUser/software/microsoft/internet explorer" \
+    "$HOME/.mono/registry/CurrentUser/software/microsoft/windows/currentversion"/{run,runonce} \
+    "$MONO_REGISTRY_PATH/LocalMachine/software/microsoft/windows/currentversion"/{run,runonce} \
     "$MONO_REGISTRY_PATH"/ClassesRoot/{clsid,interface,typelib,wow6432node/clsid,wow6432node/interface} \
     "$MONO_REGISTRY_PATH/LocalMachine/software/microsoft/windows/currentversion/explorer/volumecaches/thumbnail cache"
 _cv="$MONO_REGISTRY_PATH/LocalMachine/software/microsoft/windows/currentversion"

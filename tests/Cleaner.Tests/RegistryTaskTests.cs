@@ -51,6 +51,7 @@ namespace Cleaner.Tests
             Set(hkcr, "Sound.Type", "", "Sound file");
             Set(hkcr, @"CLSID\{11111111-1111-1111-1111-111111111111}\InprocServer32", "", _gone);
             Set(hkcr, @"CLSID\{22222222-2222-2222-2222-222222222222}\InprocServer32", "", _present);
+            Set(hkcr, @"Wow6432Node\CLSID\{66666666-6666-6666-6666-666666666666}\InprocServer32", "", _gone);
             Set(hkcr, @"Broken.Type\CLSID", "", "{33333333-3333-3333-3333-333333333333}");
             Set(hkcr, @"Broken.Type\DefaultIcon", "", "\"" + _gone + "\",0");
             Set(hkcr, @"Broken.Type\shell\open\command", "", "\"" + _gone + "\" \"%1\"");
@@ -60,6 +61,7 @@ namespace Cleaner.Tests
             Set(hklm, @"SOFTWARE\Microsoft\Windows\Help", "gone.hlp", Path.GetDirectoryName(_gone));
             Set(hklm, cv + @"Installer\Folders", Path.Combine(Path.GetDirectoryName(_gone), "GoneFolder"), "");
             Set(hklm, cv + @"Installer\Folders", Path.GetDirectoryName(_present), "");
+            Set(hklm, cv + @"Installer\Folders", Path.Combine(Path.GetDirectoryName(_gone), "{90160000-0011}"), "");
             hkcu.CreateSubKey(@"Software\EmptyVendor").Close();
             Set(hkcu, @"Software\RealVendor", "Setting", 1);
             Set(hkcu, @"Software\Classes\Local Settings\Software\Microsoft\Windows\Shell\MuiCache", _gone, "Gone app");
@@ -123,6 +125,9 @@ namespace Cleaner.Tests
             Assert.True(Exists(hkcr, ".zzsound"));
             Assert.False(Exists(hkcr, @"CLSID\{11111111-1111-1111-1111-111111111111}"));
             Assert.True(Exists(hkcr, @"CLSID\{22222222-2222-2222-2222-222222222222}"));
+            Assert.False(Exists(hkcr, @"Wow6432Node\CLSID\{66666666-6666-6666-6666-666666666666}"));
+            Assert.False(Exists(hklm, cv + @"Installer\Folders", Path.Combine(Path.GetDirectoryName(_gone), "{90160000-0011}")));
+            Assert.True(Exists(hklm, cv + @"Installer\Folders", Path.GetDirectoryName(_present)));
             Assert.False(Exists(hkcr, @"Broken.Type\DefaultIcon"));
             Assert.False(Exists(hkcr, @"Interface\{44444444-4444-4444-4444-444444444444}"));
             Assert.False(Exists(hklm, @"SOFTWARE\Microsoft\Windows\Help", "gone.hlp"));
@@ -138,6 +143,30 @@ namespace Cleaner.Tests
             Assert.True(Exists(hkcu, cv + @"Explorer\ComDlg32\LastVisitedPidlMRU", "b"));
             Assert.False(Exists(hkcu, cv + @"Explorer\ComDlg32\LastVisitedPidlMRU", "a"));
             Assert.False(Exists(hkcu, @"Software\Microsoft\Internet Explorer\TypedURLs"));
+        }
+
+        [Fact]
+        public void CleaningKeepsTheValuesItsAnalysisReadAfterDeletingOthers()
+        {
+            const string fonts = @"SOFTWARE\Microsoft\Windows NT\CurrentVersion\Fonts";
+            const string mru = @"Software\Microsoft\Windows\CurrentVersion\Explorer\ComDlg32\LastVisitedPidlMRU";
+            Registry.LocalMachine.DeleteSubKeyTree(fonts, false);
+            Registry.CurrentUser.DeleteSubKeyTree(mru, false);
+            TestEnvironment.WriteFile(Path.Combine(TestEnvironment.Folder("Fonts"), "present.ttf"));
+            Set(Registry.LocalMachine, fonts, "Gone A (TrueType)", "gonea.ttf");
+            Set(Registry.LocalMachine, fonts, "Present Sans (TrueType)", "present.ttf");
+            Set(Registry.LocalMachine, fonts, "Gone B (TrueType)", "goneb.ttf");
+            foreach (var name in new[] { "a", "b", "c" })
+                Set(Registry.CurrentUser, mru, name, Encoding.Unicode.GetBytes("iexplore.exe\0"));
+
+            var tasks = TaskGroup.AllTasks.Values.SelectMany(a => a).SelectMany(g => g.Tasks)
+                .Where(t => t.Name == "Fonts" || t.Name == "LastDownloadLocation").ToArray();
+            TestEnvironment.Run(true, tasks);
+
+            using (var key = Registry.LocalMachine.OpenSubKey(fonts))
+                Assert.Equal(new[] { "Present Sans (TrueType)" }, key.GetValueNames());
+            using (var key = Registry.CurrentUser.OpenSubKey(mru))
+                Assert.Empty(key.GetValueNames());
         }
 
         [Fact]
@@ -237,8 +266,8 @@ namespace Cleaner.Tests
             Assert.Contains(@"[HKEY_CURRENT_USER\Software\BackupTest\child]", lines);
             Assert.Contains("\"Name\"=\"x\"", lines);
 
-            var one = new RegistryBackup().Backup(new RegistryInfo(@"HKCU\" + path + "|Cou*")).Replace("\r", "").Split('\n');
-            Assert.Equal(new[] { @"[HKEY_CURRENT_USER\Software\BackupTest]", "\"Count\"=dword:00001234", "", "" }, one);
+            // A value result stands for its whole key: the clean keeps one result per key.
+            Assert.Equal(text, new RegistryBackup().Backup(new RegistryInfo(@"HKCU\" + path + "|Cou*")));
         }
 
         [Fact]

@@ -51,7 +51,7 @@ namespace Cleaner.Lib.Helper
         public static RegistryKey OpenSubKey(RegistryKey parentKey, string subKeyName, RegWow64Options options = RegWow64Options.None, RegistryRights rights = RegistryRights.ReadKey)
         {
             if (IsMono)
-                return parentKey?.OpenSubKey(ViewPath(parentKey, subKeyName, options), ((int)rights & (int)RegistryRights.WriteKey) > 0);
+                return parentKey?.OpenSubKey(ViewPath(parentKey, subKeyName, options), (rights & (RegistryRights.SetValue | RegistryRights.CreateSubKey | RegistryRights.Delete)) != 0);
 
             // A null parent yields null instead of an exception, and so does a parent whose handle
             // is zero.

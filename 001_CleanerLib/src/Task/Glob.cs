@@ -44,11 +44,11 @@ namespace Cleaner.Lib.Task
                     sb.Append(@"[^\\/]*");
                 else if (c == '?')
                     sb.Append(@"[^\\/]");
-                else if (c == '{')
+                else if (c == '{' && InBraceGroup(glob, i))
                     sb.Append("(?:");
-                else if (c == '}')
+                else if (c == '}' && InBraceGroup(glob, i))
                     sb.Append(")");
-                else if (c == ',' && glob.LastIndexOf('{', i) > glob.LastIndexOf('}', i))
+                else if (c == ',' && InBraceGroup(glob, i))
                     sb.Append("|");
                 else if (c == '\\' || c == '/')
                     sb.Append(@"[\\/]");
@@ -56,6 +56,17 @@ namespace Cleaner.Lib.Task
                     sb.Append(Regex.Escape(c.ToString()));
             }
             return sb.Append("$").ToString();
+        }
+
+        /// <summary>
+        /// Whether position i lies in (or on a brace of) a {a,b} group; as in a shell, braces
+        /// with no comma between them are literal text.
+        /// </summary>
+        private static bool InBraceGroup(string glob, int i)
+        {
+            int open = glob.LastIndexOf('{', i);
+            int close = open < 0 ? -1 : glob.IndexOf('}', open);
+            return close >= i && glob.IndexOf(',', open, close - open) >= 0;
         }
 
         /// <summary>

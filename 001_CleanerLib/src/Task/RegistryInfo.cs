@@ -12,8 +12,8 @@ namespace Cleaner.Lib.Task
 	{
 		public string Key { get; private set; }
 		/// <summary>
-		/// Maps a 32-bit view path under HKLM\Software to its physical Wow6432Node location; the
-		/// Classes branch is checked first so it is not caught by the broader Software rule.
+		/// Maps a 32-bit view path under HKLM\Software or HKCR to its physical Wow6432Node location;
+		/// the Classes branch is checked first so it is not caught by the broader Software rule.
 		/// </summary>
 		public string KeyPhysical
 		{
@@ -31,6 +31,8 @@ namespace Cleaner.Lib.Task
 						return Regex.Replace(Key, @"^SOFTWARE", @"SOFTWARE\Wow6432Node", RegexOptions.IgnoreCase);
 					}
 				}
+				if (Option == RegistryHelper.RegWow64Options.KEY_WOW64_32KEY && Hive == RegistryHive.ClassesRoot)
+					return @"Wow6432Node\" + Key;
 				return Key;
 			}
 		}
@@ -262,20 +264,6 @@ namespace Cleaner.Lib.Task
 			}
 		}
 
-		/// <summary>
-		/// The names among valueNames that Val stands for: a value name with pattern characters is
-		/// treated as a glob and may match several values; otherwise only an exact match counts.
-		/// </summary>
-		public IEnumerable<string> MatchingValueNames(IEnumerable<string> valueNames)
-		{
-			if (Glob.RegexSpecialChars.Any(c => Val.Contains(c)))
-			{
-				var regex = new Regex(Glob.GlobToRegex(Val));
-				return valueNames.Where(n => regex.IsMatch(n));
-			}
-			return valueNames.Where(n => n == Val);
-		}
-
 		private void Delete(RegistryHelper.RegWow64Options option)
 		{
 			try
@@ -308,9 +296,22 @@ namespace Cleaner.Lib.Task
 					{
 						if (k == null) return;
 
-						// Names are read up front into an array, so deleting while iterating
-						// does not change the enumeration.
-						foreach (var name in MatchingValueNames(k.GetValueNames()))
+						IEnumerable<string> valueNames = k.GetValueNames();
+
+						// A value name with pattern characters is treated as a glob and may delete
+						// several values; otherwise only an exact match is deleted.
+						if (Glob.RegexSpecialChars.Any(c => Val.Contains(c)))
+						{
+							var regex = new Regex(Glob.GlobToRegex(Val));
+							// Names are read up front into an array, so deleting while iterating
+							// does not change the enumeration.
+							valueNames = valueNames.Where(n => regex.IsMatch(n));
+						}
+						else
+						{
+							valueNames = valueNames.Where(n => n == Val);
+						}
+						foreach (var name in valueNames)
 						{
 							k.DeleteValue(name);
 						}

@@ -338,13 +338,14 @@ namespace Cleaner.Lib.Task
         }
 
         /// <summary>
-        /// Each result is executed before it is yielded, so a caller that stops enumerating stops
-        /// the cleanup. Cancellation is checked before each item, so an item already in progress
-        /// always completes.
+        /// The analysis runs to its end before anything is executed, so a key an analysis holds
+        /// open is not changed under it. Each result is executed before it is yielded, so a caller
+        /// that stops enumerating stops the cleanup. Cancellation is checked before each item, so
+        /// an item already in progress always completes.
         /// </summary>
         public virtual IEnumerable<TaskResult> Execute()
         {
-            foreach ( TaskResult result in Analyze() )
+            foreach ( TaskResult result in Analyze().ToList() )
             {
                 if ( Cancelled )
                     break;

@@ -73,7 +73,7 @@ namespace Cleaner.Lib.Task.Custom.RegistryTasks
 									{
 										Path = path,
 										Task = task,
-										Info = new RegistryInfo(@"HKLM\Software\Microsoft\Windows\CurrentVersion\Installer\Folders", path)
+										Info = new RegistryInfo(@"HKLM\Software\Microsoft\Windows\CurrentVersion\Installer\Folders", path, reg)
 									});
 								}
 							}

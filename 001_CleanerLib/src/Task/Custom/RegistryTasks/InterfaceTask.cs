@@ -113,7 +113,7 @@ namespace Cleaner.Lib.Task.Custom.RegistryTasks
 														TypeLib = match.Value,
 														Task = task,
 														InterfaceName = key.GetValue("") as string,
-														Info = new RegistryInfo(@"HKCR\Interface\" + interfaceName)
+														Info = new RegistryInfo(@"HKCR\Interface\" + interfaceName, reg)
 													});
 												}
 											}

@@ -132,7 +132,7 @@ namespace Cleaner.Lib.Task.Custom.RegistryTasks
 																CLSID = clsidName,
 																Path = subKeyValue,
 																Task = task,
-																Info = new RegistryInfo(@"HKCR\CLSID\" + clsidName)
+																Info = new RegistryInfo(@"HKCR\CLSID\" + clsidName, reg)
 															});
 														}
 													}
@@ -165,7 +165,7 @@ namespace Cleaner.Lib.Task.Custom.RegistryTasks
 																TypeLib = match.Value,
 																Task = task,
 																CLSID = key.GetValue("") as string,
-																Info = new RegistryInfo(@"HKCR\CLSID\" + clsidName)
+																Info = new RegistryInfo(@"HKCR\CLSID\" + clsidName, reg)
 															});
 														}
 													}

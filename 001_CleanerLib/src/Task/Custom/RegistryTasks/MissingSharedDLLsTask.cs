@@ -12,14 +12,15 @@ namespace Cleaner.Lib.Task.Custom.RegistryTasks
             @"HKLM\SOFTWARE\Microsoft\Windows\CurrentVersion\SharedDLLs";
 
         /// <summary>
-        /// Analyze is lazy and yields a result for every distinct SharedDLLs value name whose file
+        /// Analyze is lazy and yields a result for every SharedDLLs value, in each view, whose file
         /// no longer exists.
         /// </summary>
         public IEnumerable<TaskResult> Analyze(Task task)
         {
             var regInfo = new RegistryInfo(SharedDLLsKey, RegistryHelper.RegWow64Options.None);
+            // Each value name with the path it is checked at and the view it was read from.
             // Starts empty, so if neither branch assigns a value, the loop yields nothing.
-            IEnumerable<string> files = new string[0];
+            IEnumerable<Tuple<string, string, RegistryHelper.RegWow64Options>> files = new Tuple<string, string, RegistryHelper.RegWow64Options>[0];
 
             if (OS.Is64BitOperatingSystem)
             {
@@ -30,16 +31,17 @@ namespace Cleaner.Lib.Task.Custom.RegistryTasks
                 // SystemX86 before being merged with the 64-bit view's names, so each view's
                 // entries are checked against the folder its programs actually load from.
                 files = regInfo.GetValueNames(RegistryHelper.RegWow64Options.KEY_WOW64_32KEY)
-                    .Select(v => Path.GetFullPath(v).Replace(system, systemX86, StringComparison.OrdinalIgnoreCase))
-                    .Union(regInfo.GetValueNames(RegistryHelper.RegWow64Options.KEY_WOW64_64KEY)).Distinct();
+                    .Select(v => Tuple.Create(v, Path.GetFullPath(v).Replace(system, systemX86, StringComparison.OrdinalIgnoreCase), RegistryHelper.RegWow64Options.KEY_WOW64_32KEY))
+                    .Concat(regInfo.GetValueNames(RegistryHelper.RegWow64Options.KEY_WOW64_64KEY).Select(v => Tuple.Create(v, v, RegistryHelper.RegWow64Options.KEY_WOW64_64KEY)));
             }
             else
             {
-                files = regInfo.GetValueNames(RegistryHelper.RegWow64Options.None).Distinct();
+                files = regInfo.GetValueNames(RegistryHelper.RegWow64Options.None).Select(v => Tuple.Create(v, v, RegistryHelper.RegWow64Options.None));
             }
 
-            foreach (var file in files)
+            foreach (var entry in files)
             {
+                var file = entry.Item2;
                 // Checked before each entry, so a cancelled run stops the lazy enumeration midway.
                 if (ServiceLocator.TaskExecutor.Cancelled)
                     yield break;
@@ -51,8 +53,8 @@ namespace Cleaner.Lib.Task.Custom.RegistryTasks
                                      {
                                          Task = task,
                                          Info =
-                                             new RegistryInfo(SharedDLLsKey, file,
-                                                              RegistryHelper.RegWow64Options.None),
+                                             new RegistryInfo(SharedDLLsKey, entry.Item1,
+                                                              entry.Item3),
                                          File = file
                                      };
                 }

@@ -64,9 +64,8 @@ namespace Cleaner.Lib.Task.Custom.RegistryTasks
                                         // empty or missing, or is not a string.
                                         if (!String.IsNullOrEmpty(softwareSubKey.GetValue("") as string)) continue;
 
-                                        // The stored path does not record which view it came from,
-                                        // so a key found in both HKLM views is reported twice
-                                        // under the same path.
+                                        // A key found in both HKLM views is reported once per
+                                        // view, each removed from the view it was found in.
                                         taskResults.Add(new ObsoleteSoftwareTaskResult
                                         {
                                             Task = task,
@@ -76,7 +75,7 @@ namespace Cleaner.Lib.Task.Custom.RegistryTasks
                                                                   ReferenceEquals(root, Registry.LocalMachine)
                                                                       ? "HKLM"
                                                                       : "HKCU", subKey),
-                                                    RegistryHelper.RegWow64Options.None)
+                                                    wowOption)
                                         });
                                     }
                                 }
