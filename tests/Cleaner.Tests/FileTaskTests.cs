@@ -90,25 +90,35 @@ namespace Cleaner.Tests
             var ignoredByTask = TestEnvironment.WriteFile(Path.Combine(folder, "locked", "c.tmp"));
             var ignoredByUser = TestEnvironment.WriteFile(Path.Combine(folder, "mine", "d.tmp"));
             ServiceLocator.Settings.IgnoredFiles.Add(Path.Combine(folder, "mine"));
+            // Matched folders: one emptied by the clean, one holding a file the task keeps.
+            var cache = Path.Combine(folder, "cache");
+            var page = TestEnvironment.WriteFile(Path.Combine(cache, "History.IE5", "page.htm"));
+            var index = TestEnvironment.WriteFile(Path.Combine(cache, "History.IE5", "index.dat"));
+            var emptied = Path.GetDirectoryName(TestEnvironment.WriteFile(Path.Combine(cache, "gone", "x.htm")));
 
             var task = new Task
             {
                 Name = "Temp", Group = TestEnvironment.Group(), Default = true,
-                FilePatterns = new[] { new Glob(@"%Temp%\pattern\**\*.tmp") },
-                IgnoreFiles = new[] { new Glob(@"%Temp%\pattern\locked") },
+                FilePatterns = new[] { new Glob(@"%Temp%\pattern\**\*.tmp"), new Glob(@"%Temp%\pattern\cache\**\*") },
+                IgnoreFiles = new[] { new Glob(@"%Temp%\pattern\locked"), new Glob(@"%Temp%\pattern\**\index.dat") },
             };
             TestEnvironment.Run(false, task);
-            var found = ServiceLocator.TaskExecutor.Results[task].OfType<FileSystemTaskResult>().Select(r => r.Info.FullName).OrderBy(p => p);
-            Assert.Equal(new[] { old, nested }, found);
-            Assert.Equal(8, ServiceLocator.TaskExecutor.Results[task].Sum(r => r.Size));
+            var results = ServiceLocator.TaskExecutor.Results[task].OfType<FileSystemTaskResult>().ToList();
+            Assert.Equal(new[] { old, nested, Path.Combine(cache, "History.IE5"), page, emptied, Path.Combine(emptied, "x.htm") }.OrderBy(p => p), results.Select(r => r.Description).OrderBy(p => p));
+            Assert.Equal(16, results.Sum(r => r.Size));
             Assert.True(File.Exists(old));
 
             TestEnvironment.Run(true, task);
+            Assert.All(ServiceLocator.TaskExecutor.Results[task], r => Assert.False(r.Error, r.Description));
+            Assert.Equal(16, ServiceLocator.TaskExecutor.Results[task].Sum(r => r.Size));
             Assert.False(File.Exists(old));
             Assert.False(File.Exists(nested));
+            Assert.False(File.Exists(page));
+            Assert.False(Directory.Exists(emptied));
             Assert.True(File.Exists(kept));
             Assert.True(File.Exists(ignoredByTask));
             Assert.True(File.Exists(ignoredByUser));
+            Assert.True(File.Exists(index));
         }
 
         [Fact]
@@ -121,12 +131,16 @@ namespace Cleaner.Tests
             var any = TestEnvironment.WriteFile(Path.Combine(folder, "any.bak"));
             ServiceLocator.Settings.CustomFiles[Path.Combine(folder, "*.log")] = 7;
             ServiceLocator.Settings.CustomFiles[Path.Combine(folder, "*.bak")] = 0;
+            var junk = Path.Combine(folder, "junk");
+            TestEnvironment.WriteFile(Path.Combine(junk, "sub", "file.txt"));
+            ServiceLocator.Settings.CustomFiles[junk] = 0;
 
             TestEnvironment.Run(true, TestEnvironment.CustomTask(new CustomFilesTask()));
 
             Assert.True(File.Exists(fresh));
             Assert.False(File.Exists(stale));
             Assert.False(File.Exists(any));
+            Assert.False(Directory.Exists(junk));
         }
 
         [Fact]
@@ -187,16 +201,6 @@ namespace Cleaner.Tests
             var left = File.ReadAllBytes(link);
             Assert.Equal(11, left.Length);
             Assert.DoesNotContain("secret", System.Text.Encoding.ASCII.GetString(left));
-        }
-
-        [Fact]
-        public void PlainDeleteRemovesFoldersWithTheirContent()
-        {
-            var folder = TestEnvironment.NewFolder("Temp", "plain");
-            TestEnvironment.WriteFile(Path.Combine(folder, "sub", "file.txt"));
-            FileHelper.Delete(folder);
-            FileHelper.Delete(folder);
-            Assert.False(Directory.Exists(folder));
         }
 
         [Fact]

@@ -21,17 +21,17 @@ namespace Cleaner.Lib.Helper
         }
 
         /// <summary>
-        /// Deletes a file, or a folder with all it holds, by Settings.DeleteMethod: every method
-        /// but the plain one overwrites each file first. A path that is already gone is no error.
+        /// Deletes a file by Settings.DeleteMethod: every method but the plain one overwrites it
+        /// first. A folder goes only once it is empty, so what a task keeps in it stays, with the
+        /// folder. A path that is already gone is no error.
         /// </summary>
         public static void Delete(string path)
         {
             var method = ServiceLocator.Settings.DeleteMethod;
             if (Directory.Exists(path))
             {
-                if (method != Method.Normal)
-                    Directory.GetFiles(path, "*", SearchOption.AllDirectories).Each(f => SecureDelete.SecureDelete.Instance.DeleteFile(f, method));
-                Directory.Delete(path, true);
+                if (!Directory.EnumerateFileSystemEntries(path).Any())
+                    Directory.Delete(path);
             }
             else if (File.Exists(path))
             {

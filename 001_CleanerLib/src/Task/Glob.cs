@@ -11,7 +11,8 @@ namespace Cleaner.Lib.Task
     /// <summary>
     /// A path pattern as Tasks.conf writes it: %KnownFolder% names, {a,b} alternatives, * and ?
     /// within one folder level and ** for any number of levels, with either separator. Names
-    /// match without regard to case.
+    /// match without regard to case. A folder comes after what it holds, and a folder named
+    /// outright stands for all it holds.
     /// </summary>
     public class Glob
     {
@@ -119,12 +120,14 @@ namespace Cleaner.Lib.Task
                 if (part == "")
                     continue;
                 if (part == "**")
-                    current = current.SelectMany(d => new[] { d }.Concat(Enumerate(d, "*", true, true)));
+                    current = current.SelectMany(d => Enumerate(d, "*", true, true).Concat(new[] { d }));
                 else if (part.IndexOfAny(RegexSpecialChars) >= 0)
                     current = current.SelectMany(d => Enumerate(d, part, !last, false));
                 else
                     current = current.Select(d => Child(d, part));
             }
+            if (parts[parts.Length - 1].IndexOfAny(RegexSpecialChars) < 0)
+                current = current.SelectMany(p => ExpandPath(Path.Combine(p, "**", "*")).Concat(new[] { p }));
             return current;
         }
 
@@ -154,7 +157,7 @@ namespace Cleaner.Lib.Task
 
             var matches = entries.Where(e => regex.IsMatch(Path.GetFileName(e)));
             if (recursive)
-                matches = matches.SelectMany(d => new[] { d }.Concat(Enumerate(d, pattern, true, true)));
+                matches = matches.SelectMany(d => Enumerate(d, pattern, true, true).Concat(new[] { d }));
             return matches;
         }
 

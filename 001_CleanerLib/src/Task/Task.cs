@@ -332,7 +332,7 @@ namespace Cleaner.Lib.Task
                 {
                     Info = f,
                     Task = task,
-                    Description = glob.ToString(),
+                    Description = f.FullName,
                     Size = f is FileInfo file ? file.Length : 0,
                 };
         }

@@ -26,6 +26,12 @@ namespace Cleaner.Win.Clean
     private bool _needResize;
 
     /// <summary>
+    /// The current sort; not the list view's ListViewItemSorter, which Mono applies (and refuses)
+    /// in VirtualMode.
+    /// </summary>
+    private DetailsComparer _sorter;
+
+    /// <summary>
     /// Initializes a new instance of the <see cref="DetailsUserControl"/> class.
     /// </summary>
     public DetailsUserControl()
@@ -279,15 +285,15 @@ namespace Cleaner.Win.Clean
     {
       var comparer = new DetailsComparer(col);
 
-      var old = this.DetailsListView.ListViewItemSorter as DetailsComparer;
+      var old = this._sorter;
       if (old != null && old.Column == col)
       {
         comparer.Order = old.Order == SortOrder.Ascending ? SortOrder.Descending : SortOrder.Ascending;
       }
 
-      // The sorter is kept on the list view as the current sort state. The rows themselves are
-      // ordered in SetFilteredResults.
-      this.DetailsListView.ListViewItemSorter = comparer;
+      // The sorter is kept as the current sort state. The rows themselves are ordered in
+      // SetFilteredResults.
+      this._sorter = comparer;
       this.SetFilteredResults();
       this.DetailsListView.SetSortIcon(col, comparer.Order);
     }
@@ -342,10 +348,10 @@ namespace Cleaner.Win.Clean
         results = results.Where(r => r.Model.Description.Contains(this.SearchText, StringComparison.CurrentCultureIgnoreCase));
       }
 
-      if (this.DetailsListView.ListViewItemSorter != null)
+      if (this._sorter != null)
       {
         // OrderBy is stable, so rows that compare equal keep their AllResults order.
-        results = results.OrderBy(r => r, this.DetailsListView.ListViewItemSorter as IComparer<DetailsListViewItem>);
+        results = results.OrderBy(r => r, this._sorter);
       }
 
       this.Results = results.ToList();
