@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Cleaner.Lib.Config;
 using Cleaner.Lib.CrashReport;
 using Cleaner.Lib.Helper;
+using Cleaner.Lib.Helper.SecureDelete;
 using Cleaner.Win;
 using Cleaner.Win.Crash;
 using Xunit;
@@ -55,6 +56,35 @@ namespace Cleaner.Tests
             }
             finally
             {
+                ServiceLocator.Running = false;
+            }
+        }
+
+        [Fact]
+        public void DeleteMethodsStayChosenAcrossALanguageSwitch()
+        {
+            ServiceLocator.Running = true;
+            ServiceLocator.CultureManager.CurrentCulture = "en";
+            var form = new Form();
+            try
+            {
+                form.Controls.Add(new Cleaner.Win.Options.SettingsUserControl());
+                form.Show();
+                Application.DoEvents();
+                Find<ComboBox>(form, "DeleteMethodComboBox").SelectedValue = Method.ThreePasses;
+                Find<ComboBox>(form, "FreeSpaceMethodComboBox").SelectedValue = Method.SevenPasses;
+
+                Find<ComboBox>(form, "LanguageComboBox").SelectedValue = "de";
+
+                Assert.Equal(Method.ThreePasses, Find<ComboBox>(form, "DeleteMethodComboBox").SelectedValue);
+                Assert.Equal(Method.SevenPasses, Find<ComboBox>(form, "FreeSpaceMethodComboBox").SelectedValue);
+                Assert.Equal(Method.ThreePasses, Settings.Load().DeleteMethod);
+                Assert.Equal(Method.SevenPasses, Settings.Load().FreeSpaceMethod);
+            }
+            finally
+            {
+                form.Close();
+                ServiceLocator.CultureManager.CurrentCulture = "en";
                 ServiceLocator.Running = false;
             }
         }

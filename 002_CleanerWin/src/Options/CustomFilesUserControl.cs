@@ -90,9 +90,9 @@ namespace Cleaner.Win.Options
             if (ignoreForm.ShowDialog() == DialogResult.OK && !string.IsNullOrEmpty(ignoreForm.Item) && (ignoreForm.Item != item.Path || ignoreForm.Age != item.Age))
             {
                 // Removing the old key first lets a change to the age alone reuse the same path as
-                // the key.
+                // the key; as in Add, a path that is already listed just takes the new age.
                 ServiceLocator.Settings.CustomFiles.Remove(item.Path);
-                ServiceLocator.Settings.CustomFiles.Add(ignoreForm.Item, ignoreForm.Age);
+                ServiceLocator.Settings.CustomFiles[ignoreForm.Item] = ignoreForm.Age;
                 ServiceLocator.Settings.Save();
             }
         }

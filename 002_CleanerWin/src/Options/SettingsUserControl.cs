@@ -83,10 +83,11 @@ namespace Cleaner.Win.Options
             var drive = ((DriveListViewItem)e.Item).Drive.Name;
 
             // A null list means nothing was saved yet, and DriveListViewItem then pre-checks only
-            // the system drive; once the list exists, that default no longer applies.
+            // the system drive; the list starts from the drives checked on screen, this one too.
             if (ServiceLocator.Settings.FreeSpaceDrives == null)
             {
-                ServiceLocator.Settings.FreeSpaceDrives = new List<string>();
+                ServiceLocator.Settings.FreeSpaceDrives = FreeSpaceDrivesListView.CheckedItems.Cast<DriveListViewItem>().Select(i => i.Drive.Name).ToList();
+                ServiceLocator.Settings.Save();
             }
 
             if (e.Item.Checked)
@@ -148,20 +149,23 @@ namespace Cleaner.Win.Options
         void BindDeleteMethodComboBox()
         {
             var methodValues = Enum.GetValues(typeof(Method)).OfType<Method>();
+            // Read before the rebinding, whose SelectedValueChanged saves the first item.
+            var method = ServiceLocator.Settings.DeleteMethod;
             // Text comes from resource key "DeleteMethod" plus the enum member name; the value is
             // the Method itself, matching ValueMember.
             DeleteMethodComboBox.DataSource = methodValues.Select(v => new { Text = ServiceLocator.CultureManager.GetString("DeleteMethod" + v.ToString()), Value = v }).ToList();
 
-            DeleteMethodComboBox.SelectedValue = ServiceLocator.Settings.DeleteMethod;
+            DeleteMethodComboBox.SelectedValue = method;
         }
 
         void BindFreeSpaceMethodComboBox()
         {
             // The member with value 0 is not offered for free space.
             var methodValues = Enum.GetValues(typeof(Method)).OfType<Method>().Where(v => v != 0);
+            var method = ServiceLocator.Settings.FreeSpaceMethod;
             FreeSpaceMethodComboBox.DataSource = methodValues.Select(v => new { Text = ServiceLocator.CultureManager.GetString("DeleteMethod" + v.ToString()), Value = v }).ToList();
 
-            FreeSpaceMethodComboBox.SelectedValue = ServiceLocator.Settings.FreeSpaceMethod;
+            FreeSpaceMethodComboBox.SelectedValue = method;
         }
 
         void LanguageComboBox_SelectedValueChanged(object sender, EventArgs e)
