@@ -233,8 +233,8 @@ namespace Cleaner.Lib.CrashReport
         }
 
         /// <summary>
-        /// Failures while building the report or during a synchronous upload are logged at debug
-        /// level and not rethrown.
+        /// Failures while building the report or during the upload, on either path, are logged at
+        /// debug level and not rethrown.
         /// </summary>
         public void Send(bool async)
         {
@@ -247,9 +247,19 @@ namespace Cleaner.Lib.CrashReport
                 webClient.Encoding = Encoding.UTF8;
 
                 // The async upload runs on a new foreground thread, which keeps the process alive
-                // until the upload ends.
+                // until the upload ends; its failure is logged as the synchronous one is.
                 if (async)
-                    new Thread(() => webClient.UploadString(uri, json)).Start();
+                    new Thread(() =>
+                    {
+                        try
+                        {
+                            webClient.UploadString(uri, json);
+                        }
+                        catch (Exception ex)
+                        {
+                            ServiceLocator.Log.Debug("Error transmitting crash report: {0}.", ex);
+                        }
+                    }).Start();
                 else
                     webClient.UploadString(uri, json);
             }

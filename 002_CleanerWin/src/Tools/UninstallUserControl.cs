@@ -412,7 +412,17 @@ namespace Cleaner.Win.Tools
         private void ResizeColumnHeaders()
         {
             // A width of -1 sizes each column to its longest item.
-            UninstallListView.Columns.Cast<ColumnHeader>().Each(h => h.Width = -1);
+            if (!RegistryHelper.IsMono)
+            {
+                UninstallListView.Columns.Cast<ColumnHeader>().Each(h => h.Width = -1);
+                return;
+            }
+
+            // Mono works out a negative width by enumerating the items, which this virtual list
+            // refuses: each column takes the widest of its header and its texts (and the icon).
+            foreach (ColumnHeader h in UninstallListView.Columns)
+                h.Width = Products.Select(p => p.SubItems[h.Index].Text).Concat(new[] { h.Text })
+                    .Max(t => TextRenderer.MeasureText(t ?? "", UninstallListView.Font).Width) + 12 + (h.Index == 0 ? UninstallListView.SmallImageList.ImageSize.Width : 0);
         }
 
         private void UninstallListView_ColumnClick(object sender, ColumnClickEventArgs e)
