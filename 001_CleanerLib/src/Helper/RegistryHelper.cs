@@ -145,10 +145,8 @@ namespace Cleaner.Lib.Helper
         {
             if (options != RegWow64Options.KEY_WOW64_32KEY || subKeyName.IndexOf("Wow6432Node", StringComparison.OrdinalIgnoreCase) >= 0)
                 return subKeyName;
-            if (parentKey.Name == "HKEY_CLASSES_ROOT")
-                return @"Wow6432Node\" + subKeyName;
-            if (parentKey.Name == "HKEY_LOCAL_MACHINE")
-                return new Task.RegistryInfo(@"HKLM\" + subKeyName, options).KeyPhysical;
+            if (parentKey.Name == "HKEY_CLASSES_ROOT" || parentKey.Name == "HKEY_LOCAL_MACHINE")
+                return new Task.RegistryInfo(parentKey.Name + @"\" + subKeyName, options).KeyPhysical;
             return subKeyName;
         }
 
