@@ -302,13 +302,14 @@ namespace Cleaner.Tests
         public void GlobsMatchAlternativesLevelsAndSingleCharactersWithoutCase()
         {
             var folder = TestEnvironment.NewFolder("Temp", "Glob");
-            foreach (var f in new[] { "a1.txt", "a22.txt", "B1.TXT", "deep/er/c3.txt", "x.log" })
+            foreach (var f in new[] { "a1.txt", "a22.txt", "B1.TXT", "deep/er/c3.txt", "x.log", "{id}/d.txt" })
                 TestEnvironment.WriteFile(Path.Combine(folder, f));
 
             Func<string, IEnumerable<string>> names = p => new Glob(p).Expand().Select(i => i.FullName.Substring(folder.Length + 1)).OrderBy(n => n);
             Assert.Equal(new[] { "a1.txt", "B1.TXT" }, names(@"%Temp%\glob\?1.txt"));
             Assert.Equal(new[] { "a1.txt", "a22.txt", "x.log" }, names(@"%Temp%/Glob/{a*,x.log}"));
             Assert.Equal(new[] { "deep/er/c3.txt" }, names(@"%Temp%\Glob\**\c*.txt"));
+            Assert.Equal(new[] { "{id}/d.txt" }, names(@"%Temp%\Glob\{id}\*"));
             Assert.Empty(names(@"%NoSuchFolder%\*"));
             Assert.Equal(new Glob("%Temp%\\*"), new Glob("%Temp%\\*"));
             Assert.Matches(Glob.GlobToRegex("Run*"), "RunOnce");

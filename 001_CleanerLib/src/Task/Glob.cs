@@ -92,10 +92,12 @@ namespace Cleaner.Lib.Task
         private static IEnumerable<string> ExpandBraces(string pattern)
         {
             int open = pattern.IndexOf('{');
-            int close = open < 0 ? -1 : pattern.IndexOf('}', open);
-            if (close < 0)
+            while (open >= 0 && !InBraceGroup(pattern, open))
+                open = pattern.IndexOf('{', open + 1);
+            if (open < 0)
                 return new[] { pattern };
 
+            int close = pattern.IndexOf('}', open);
             var head = pattern.Substring(0, open);
             var tail = pattern.Substring(close + 1);
             return pattern.Substring(open + 1, close - open - 1).Split(',')
