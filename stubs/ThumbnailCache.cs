@@ -38,18 +38,21 @@ namespace Cleaner.Lib.Helper
             return 0;
         }
 
-        public int ShowProperties()
+        public int ShowProperties(IntPtr hwnd)
         {
             return 1;
         }
 
-        public int Deactivate()
+        public int Deactivate(out EmptyVolumeCacheFlags flags)
         {
+            flags = 0;
             return 0;
         }
 
-        public void InitializeEx()
+        public int InitializeEx(IntPtr hkey, string volume, string keyName, out string displayName, out string description, out string buttonText, ref EmptyVolumeCacheFlags flags)
         {
+            buttonText = null;
+            return Initialize(hkey, volume, out displayName, out description, ref flags);
         }
     }
 }

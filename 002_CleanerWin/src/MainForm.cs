@@ -125,8 +125,15 @@ namespace Cleaner.Win
             {
                 string os = Specs.OS;
                 string hw = Specs.Hardware;
-                OSLabel.BeginInvoke(new Action(() => { OSLabel.Text = os; }));
-                HardwareLabel.BeginInvoke(new Action(() => { HardwareLabel.Text = hw; }));
+                try
+                {
+                    OSLabel.BeginInvoke(new Action(() => { OSLabel.Text = os; }));
+                    HardwareLabel.BeginInvoke(new Action(() => { HardwareLabel.Text = hw; }));
+                }
+                catch (InvalidOperationException)
+                {
+                    // The window was closed before the specs were read.
+                }
             });
         }
     }

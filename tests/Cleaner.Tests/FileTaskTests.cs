@@ -32,6 +32,8 @@ namespace Cleaner.Tests
         {
             var detected = TestEnvironment.NewFolder("Temp", "detected-app");
             File.WriteAllText(Path.Combine(detected, "app.ini"), "");
+            // A plain major.minor names every build of the running system.
+            var os = Environment.OSVersion.Version.ToString(2);
             File.WriteAllText(TaskGroup.FileTasks, @"
 ""Area"": {
   ""Icon"": ""windows.png"",
@@ -42,7 +44,9 @@ namespace Cleaner.Tests
     ""Warned"": { ""Warning"": ""CookiesWarning"" } },
   ""Missing"": { ""DetectPattern"": [ ""%Temp%\\no-such-app\\*"" ], ""T"": { } },
   ""Old"": { ""DetectOS"": ""<1.0"", ""T"": { } },
-  ""NewOS"": { ""DetectOS"": "">=1.0"", ""T"": { } }
+  ""NewOS"": { ""DetectOS"": "">=1.0"", ""T"": { } },
+  ""SameOS"": { ""DetectOS"": ""=" + os + @""", ""T"": { } },
+  ""UpToOS"": { ""DetectOS"": ""<=" + os + @""", ""T"": { } }
 }");
             File.WriteAllText(TaskGroup.AdditionalTasks, @"
 ""Area"": { ""Found"": { ""Added"": { } } },
@@ -50,7 +54,11 @@ namespace Cleaner.Tests
             ResetAllTasks();
             try
             {
-                var all = TaskGroup.AllTasks;
+                IDictionary<string, TaskArea> all;
+                // Another program holding the file open for reading only does not keep it from
+                // being read.
+                using (new FileStream(TaskGroup.FileTasks, FileMode.Open, FileAccess.Read, FileShare.Read))
+                    all = TaskGroup.AllTasks;
                 Assert.Equal(new[] { "Area", "Extra" }, all.Keys.OrderBy(k => k));
                 var area = all["Area"];
                 Assert.Equal("windows.png", area.Icon);
@@ -58,7 +66,7 @@ namespace Cleaner.Tests
                 Assert.Equal(new[] { "Plain", "Warned", "Added" }, found.ActiveTasks.Select(t => t.Name));
                 Assert.True(found.Tasks.Single(t => t.Name == "Plain").Default);
                 Assert.Equal("CookiesWarning", found.Tasks.Single(t => t.Name == "Warned").Warning);
-                Assert.Equal(new[] { "Found", "NewOS" }, area.Where(g => g.Active).Select(g => g.Name));
+                Assert.Equal(new[] { "Found", "NewOS", "SameOS", "UpToOS" }, area.Where(g => g.Active).Select(g => g.Name));
             }
             finally
             {
@@ -219,6 +227,18 @@ namespace Cleaner.Tests
                 Run("sync", "");
                 File.Delete(Path.Combine(mount, "deleted.txt"));
                 Run("sync", "");
+                // Ticked on the settings page with no saved list, the drive joins the system drive.
+                ServiceLocator.Settings.FreeSpaceDrives = null;
+                ServiceLocator.Running = true;
+                using (var form = new System.Windows.Forms.Form())
+                {
+                    form.Controls.Add(new Cleaner.Win.Options.SettingsUserControl());
+                    form.Show();
+                    var drives = (System.Windows.Forms.ListView)form.Controls.Find("FreeSpaceDrivesListView", true).Single();
+                    drives.Items.Cast<Cleaner.Win.Options.SettingsUserControl.DriveListViewItem>().Single(i => i.Drive.Name == mount).Checked = true;
+                    Assert.Equal(new[] { "/", mount }, ServiceLocator.Settings.FreeSpaceDrives);
+                }
+                ServiceLocator.Running = false;
                 ServiceLocator.Settings.FreeSpaceDrives = new List<string> { mount };
                 ServiceLocator.Settings.FreeSpaceMethod = Method.OnePass;
 

@@ -26,6 +26,15 @@ namespace Cleaner.Tests
             return (T)parent.Controls.Find(name, true).Single();
         }
 
+        private static void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 300 && !done(); i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
         [Fact]
         public void MainWindowShowsItsTabsTheMachineAndTheTasksAndKeepsItsSize()
         {
@@ -49,6 +58,14 @@ namespace Cleaner.Tests
                     System.Threading.Thread.Sleep(10);
                 }
                 Assert.Equal(Specs.OS, Find<Label>(form, "OSLabel").Text);
+
+                // Details of a task that found nothing: no category is chosen and no row shown.
+                var found = new Cleaner.Lib.Task.Task { Name = "Found", Group = TestEnvironment.Group(), Default = true, FilePatterns = new[] { new Cleaner.Lib.Task.Glob(TestEnvironment.WriteFile(Path.Combine(TestEnvironment.NewFolder("Temp", "details"), "a.log"))) } };
+                Find<Control>(form, "DetailsUserControl").Show();
+                TestEnvironment.Run(false, found);
+                Cleaner.Win.Clean.CurrentTaskViewModel.Instance.CurrentTask = new Cleaner.Lib.Task.Task { Name = "None", Group = TestEnvironment.Group() };
+                Assert.Equal(0, Find<ListView>(form, "DetailsListView").VirtualListSize);
+                Cleaner.Win.Clean.CurrentTaskViewModel.Instance.CurrentTask = null;
 
                 form.Size = new System.Drawing.Size(900, 700);
                 form.Close();
@@ -90,6 +107,54 @@ namespace Cleaner.Tests
         }
 
         [Fact]
+        public void ToolsFillWhenFirstShownAndAFailedStartupToggleKeepsItsTick()
+        {
+            ServiceLocator.Running = true;
+            var form = new Form();
+            var pss = Path.Combine(TestEnvironment.Folder("Windows"), "pss");
+            var link = Path.Combine(TestEnvironment.Folder("Startup"), "Stuck.lnk");
+            try
+            {
+                using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall\Shown Product"))
+                {
+                    key.SetValue("DisplayName", "Shown Product");
+                    key.SetValue("UninstallString", "shown.exe /uninstall");
+                }
+                var uninstall = new Cleaner.Win.Tools.UninstallUserControl { Visible = false };
+                form.Controls.Add(uninstall);
+                form.Show();
+                uninstall.Visible = true;
+                WaitFor(() => Find<ListView>(form, "UninstallListView").VirtualListSize > 0);
+                Assert.NotEqual(0, Find<ListView>(form, "UninstallListView").VirtualListSize);
+
+                // The backup folder of disabled links is taken by a file, so disabling fails.
+                ShellLink.Write(link, TestEnvironment.WriteFile(Path.Combine(TestEnvironment.NewFolder("ProgramFiles", "Stuck"), "stuck.exe")));
+                if (Directory.Exists(pss))
+                    Directory.Delete(pss, true);
+                File.WriteAllText(pss, "");
+                var startup = new Cleaner.Win.Tools.StartupUserControl { Visible = false };
+                form.Controls.Add(startup);
+                startup.Visible = true;
+                var item = Find<ListView>(form, "StartupListView").Items.Cast<ListViewItem>().Single(i => i.Text == "Stuck.lnk");
+                var closer = new Timer { Interval = 100 };
+                closer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f != form).ToList().ForEach(f => f.Close());
+                closer.Start();
+                item.Checked = false;
+                closer.Dispose();
+                WaitFor(() => item.Checked);
+                Assert.True(item.Checked);
+                Assert.True(File.Exists(link));
+            }
+            finally
+            {
+                form.Close();
+                File.Delete(pss);
+                File.Delete(link);
+                ServiceLocator.Running = false;
+            }
+        }
+
+        [Fact]
         public void ExportWritesTheBuiltInTasksAndLanguageFiles()
         {
             var folder = TestEnvironment.NewFolder("Temp", "export");
@@ -114,6 +179,9 @@ namespace Cleaner.Tests
             Assert.Contains("Exception:", text);
             Assert.Contains("boom", text);
             Assert.Contains("Operating system:", text);
+            // The upload fails here (no such host); the failure is logged on its thread, which
+            // does not end the program.
+            report.Send(true);
 
         }
     }

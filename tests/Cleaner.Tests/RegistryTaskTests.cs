@@ -46,6 +46,10 @@ namespace Cleaner.Tests
             const string cv = @"SOFTWARE\Microsoft\Windows\CurrentVersion\";
             Set(hklm, cv + "SharedDLLs", _gone, 1);
             Set(hklm, cv + "SharedDLLs", _present, 1);
+            // Entries of the 32-bit view are cleaned in that view.
+            var gone32 = Path.Combine(Path.GetDirectoryName(_gone), "gone32.dll");
+            Set(hklm, @"SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\SharedDLLs", gone32, 1);
+            hklm.CreateSubKey(@"SOFTWARE\Wow6432Node\EmptyVendor32").Close();
             Set(hkcr, ".zzbroken", "", "NoSuch.Type");
             Set(hkcr, ".zzsound", "", "Sound.Type");
             Set(hkcr, "Sound.Type", "", "Sound file");
@@ -121,6 +125,8 @@ namespace Cleaner.Tests
             Assert.All(ServiceLocator.TaskExecutor.Results.SelectMany(r => r.Value), r => Assert.False(r.Error, r.Description));
             Assert.False(Exists(hklm, cv + "SharedDLLs", _gone));
             Assert.True(Exists(hklm, cv + "SharedDLLs", _present));
+            Assert.False(Exists(hklm, @"SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\SharedDLLs", gone32));
+            Assert.False(Exists(hklm, @"SOFTWARE\Wow6432Node\EmptyVendor32"));
             Assert.False(Exists(hkcr, ".zzbroken"));
             Assert.True(Exists(hkcr, ".zzsound"));
             Assert.False(Exists(hkcr, @"CLSID\{11111111-1111-1111-1111-111111111111}"));
@@ -192,6 +198,8 @@ namespace Cleaner.Tests
             var disabled = StartupScanner.Scan().ToList();
             Assert.False(disabled.OfType<RegistryStartupItem>().Single(i => i.Name == "Agent").Active, "agent active");
             Assert.False(disabled.OfType<FileStartupItem>().Single(i => i.Path == link).Active, "tool active");
+            // The disabled link's target is still there.
+            Assert.False(disabled.OfType<FileStartupItem>().Single(i => i.Path == link).CommandNotFound, "tool target");
 
             disabled.OfType<RegistryStartupItem>().Single(i => i.Name == "Agent").Activate();
             disabled.OfType<FileStartupItem>().Single(i => i.Path == link).Activate();

@@ -19,10 +19,10 @@ namespace Cleaner.Lib.Helper
 
     int Purge(long spaceUsed, IEmptyVolumeCacheCallBack volumeCacheCallBack);
 
-    int ShowProperties();
+    int ShowProperties(System.IntPtr hwnd);
 
-    int Deactivate();
+    int Deactivate(out EmptyVolumeCacheFlags flags);
 
-    void InitializeEx();
+    int InitializeEx(System.IntPtr hkey, [MarshalAs(UnmanagedType.LPWStr)] string volume, [MarshalAs(UnmanagedType.LPWStr)] string keyName, [MarshalAs(UnmanagedType.LPWStr)] out string displayName, [MarshalAs(UnmanagedType.LPWStr)] out string description, [MarshalAs(UnmanagedType.LPWStr)] out string buttonText, ref EmptyVolumeCacheFlags flags);
   }
 }

@@ -96,11 +96,11 @@ namespace Cleaner.Lib.Helper
 
             // Some environment variables is only defined in 32 bit context even on 64 bit operating systems.
             // These point to incorrect locations when getting the folder in 32 bit context.
-            switch (key) {
+            switch (key.ToLowerInvariant()) {
                 // Reads from the 64-bit registry view so that a 32-bit process gets the real
                 // 64-bit Program Files path, not the redirected one. These two results are not
                 // cached.
-                case "ProgramFilesX64":
+                case "programfilesx64":
                     using (
                         var keyPathKey = RegistryHelper.OpenSubKey(Microsoft.Win32.Registry.LocalMachine,
                                                                    @"Software\Microsoft\Windows\CurrentVersion",
@@ -108,7 +108,7 @@ namespace Cleaner.Lib.Helper
                                                                    RegistryRights.ExecuteKey)) {
                         return (string)keyPathKey.GetValue("ProgramW6432Dir");
                     }
-                case "ProgramFilesCommonX64":
+                case "programfilescommonx64":
                     using (
                         var keyPathKey = RegistryHelper.OpenSubKey(Microsoft.Win32.Registry.LocalMachine,
                                                                    @"Software\Microsoft\Windows\CurrentVersion",
@@ -353,15 +353,15 @@ namespace Cleaner.Lib.Helper
 
         /// <summary>
         /// True when the path starts with any critical folder, so the folder itself and everything
-        /// under it count. Null or empty input returns false. The test is a plain text prefix, and
-        /// the input is not normalized.
+        /// under it count. Null or empty input returns false. The test is a text prefix that ends
+        /// at a folder boundary, and the input is not normalized.
         /// </summary>
         public static bool IsInUnsafeFolder(String path)
         {
             if (string.IsNullOrEmpty(path))
                 return false;
             var cleanedPath = path.TrimEnd('\\');
-            return CriticalFolders.Any(f => cleanedPath.StartsWith(f, StringComparison.OrdinalIgnoreCase));
+            return CriticalFolders.Any(f => cleanedPath.Equals(f, StringComparison.OrdinalIgnoreCase) || cleanedPath.StartsWith(f + System.IO.Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase));
         }
 
     }

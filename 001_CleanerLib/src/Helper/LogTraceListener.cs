@@ -20,13 +20,14 @@ namespace Cleaner.Lib.Helper
 
         public override void TraceData(TraceEventCache eventCache, string source, TraceEventType eventType, int id, params object[] data)
         {
-            // The items are joined by spaces into one message. A null array logs an empty message.
-            TraceEvent(eventCache, source, eventType, id, data == null ? "" : string.Join(" ", data.Select(d => d.ToString()).ToArray()));
+            // The items are joined by spaces into one message; a null item is empty. A null array
+            // logs an empty message.
+            TraceEvent(eventCache, source, eventType, id, data == null ? "" : string.Join(" ", data.Select(d => d == null ? "" : d.ToString()).ToArray()));
         }
 
         public override void TraceData(TraceEventCache eventCache, string source, TraceEventType eventType, int id, object data)
         {
-            base.TraceData(eventCache, source, eventType, id, data == null ? "" : data.ToString());
+            TraceEvent(eventCache, source, eventType, id, data == null ? "" : data.ToString());
         }
 
         public override void TraceEvent(TraceEventCache eventCache, string source, TraceEventType eventType, int id, string message)

@@ -67,7 +67,7 @@ namespace Cleaner.Lib.Helper
 
             // ownsHandle is true, so disposing the returned key closes the handle RegOpenKeyEx
             // opened.
-            return PointerToRegistryKey(handle, ((int)rights & (int)RegistryRights.WriteKey) > 0, true);
+            return PointerToRegistryKey(handle, (rights & (RegistryRights.SetValue | RegistryRights.CreateSubKey | RegistryRights.Delete)) != 0, true);
         }
 
         public static IntPtr GetRegistryKeyHandle(RegistryKey registryKey)
@@ -127,7 +127,8 @@ namespace Cleaner.Lib.Helper
             if (result == 0)
                 return new RegistryValue {Type = type, Value = buffer.Take(bufferSize).ToArray(), Name = name};
 
-            Marshal.ThrowExceptionForHR(result);
+            // The result is a Win32 error code, made an HRESULT as HRESULT_FROM_WIN32 does.
+            Marshal.ThrowExceptionForHR(unchecked((int)0x80070000) | result);
             return null;
         }
     

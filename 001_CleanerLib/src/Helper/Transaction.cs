@@ -28,12 +28,18 @@ namespace Cleaner.Lib.Helper
 
             ServiceLocator.Log.Debug("Committing transaction.");
 
-            if (Commit != null)
-                Commit();
-
-            Transaction.Active = null;
-            // Cleared after running, so the next root starts with no pending actions.
-            Commit = null;
+            try
+            {
+                if (Commit != null)
+                    Commit();
+            }
+            finally
+            {
+                Transaction.Active = null;
+                // Cleared after running, even a failing one, so the next root starts with no
+                // pending actions.
+                Commit = null;
+            }
         }
 
         public static Action Commit { get; set; }

@@ -116,6 +116,7 @@ namespace Cleaner.Lib.Startup
                     msConfigKey.SetValue("item", System.IO.Path.GetFileNameWithoutExtension(Path));
                     msConfigKey.SetValue("location", System.IO.Path.GetDirectoryName(Path));
                     msConfigKey.SetValue("path", Path);
+                    msConfigKey.Close();
                 }
                 else
                 {

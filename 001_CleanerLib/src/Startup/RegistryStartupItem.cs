@@ -101,6 +101,7 @@ namespace Cleaner.Lib.Startup
                     msConfigKey.SetValue("command", Command);
                     msConfigKey.SetValue("item", Key.Val);
                     msConfigKey.SetValue("key", Key.Key);
+                    msConfigKey.Close();
                 }
                 else
                 {

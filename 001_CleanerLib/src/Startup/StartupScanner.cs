@@ -251,9 +251,9 @@ namespace Cleaner.Lib.Startup
                                                                   Backup = itemBackup
                                                               };
 
-                                    // The item is built from the link path, not its target, so
-                                    // icon and version data come from the link file.
-                                    autostarts.Add(BuildStartupItem(fileStartupItem, itemPath));
+                                    // The link itself lies in the backup folder, so icon and
+                                    // version data come from its target, as for a live link.
+                                    autostarts.Add(BuildStartupItem(fileStartupItem, itemCommand));
                                 }
                             }
                         }

@@ -203,10 +203,9 @@ namespace Cleaner.Lib.Task
             if ( r is FileSystemTaskResult fs )
             {
                 IEnumerable<string> ignoredFiles = ServiceLocator.Settings.IgnoredFiles.Cast<string>();
-                // This is a prefix match, so an ignored folder hides everything beneath it, and so
-                // does any path that merely starts with the same text, e.g. "C:\\Temp" also hides
-                // "C:\\Temp2".
-                return ignoredFiles.Any(i => fs.Info.FullName.StartsWith(i, StringComparison.OrdinalIgnoreCase));
+                // An ignored path hides itself and everything beneath it, but not a path that merely
+                // starts with the same text: "C:\\Temp" does not hide "C:\\Temp2".
+                return ignoredFiles.Any(i => fs.Info.FullName.Equals(i, StringComparison.OrdinalIgnoreCase) || fs.Info.FullName.StartsWith(i.TrimEnd('\\', '/') + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase));
             }
 
             return false;
@@ -318,8 +317,8 @@ namespace Cleaner.Lib.Task
         }
 
         /// <summary>
-        /// A file is skipped when its full path starts with any ignored path, compared without
-        /// regard to case. A null ignore list skips nothing.
+        /// A file is skipped when its full path is, or lies under, any ignored path, compared
+        /// without regard to case. A null ignore list skips nothing.
         /// </summary>
         public static IEnumerable<FileSystemTaskResult> AnalyzeGlob(Glob glob, IEnumerable<FileSystemInfo> ignore, Task task)
         {
@@ -327,7 +326,7 @@ namespace Cleaner.Lib.Task
             // yields.
             var ignoreFiles = ignore?.ToArray();
 
-            foreach ( var f in glob.Expand().Where(f => ignoreFiles == null || !ignoreFiles.Any(i => f.FullName.StartsWith(i.FullName, StringComparison.OrdinalIgnoreCase))) )
+            foreach ( var f in glob.Expand().Where(f => ignoreFiles == null || !ignoreFiles.Any(i => f.FullName.Equals(i.FullName, StringComparison.OrdinalIgnoreCase) || f.FullName.StartsWith(i.FullName.TrimEnd('\\', '/') + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))) )
                 yield return new FileSystemTaskResult()
                 {
                     Info = f,

@@ -174,7 +174,7 @@ namespace Cleaner.Lib.Task {
 
             try {
                 ServiceLocator.Log.Debug("Reading {0}.", file);
-                using(var fs = new System.IO.FileStream(file, System.IO.FileMode.Open)) 
+                using(var fs = new System.IO.FileStream(file, System.IO.FileMode.Open, System.IO.FileAccess.Read)) 
                     return GetAllTasksFromStream(fs); 
             } 
             catch(Exception e) {
@@ -282,23 +282,25 @@ namespace Cleaner.Lib.Task {
             var match = System.Text.RegularExpressions.Regex.Match(detectOS, @"^([^\d]*)(.*)$");
             var version = new Version(match.Groups[2].Value);
             var comparer = match.Groups[1].Value;
-
+            // The running version is cut to as many parts as the given one, so "6.1" names every
+            // 6.1 build.
+            var running = new Version(Environment.OSVersion.Version.ToString(version.ToString().Split('.').Length));
 
             switch(comparer) {
             case ">=":
             case "":
-                return Environment.OSVersion.Version >= version;
+                return running >= version;
             case "<":
-                return Environment.OSVersion.Version < version;
+                return running < version;
             case "=":
-                return Environment.OSVersion.Version == version;
+                return running == version;
             case "<=":
-                return Environment.OSVersion.Version <= version;
+                return running <= version;
             case ">":
-                return Environment.OSVersion.Version > version;
+                return running > version;
             }
 
-            return Environment.OSVersion.Version >= version;
+            return running >= version;
         }
 
         private static Task GetTask(KeyValuePair<string, object> t, TaskGroup group) {

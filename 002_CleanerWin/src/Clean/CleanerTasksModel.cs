@@ -78,10 +78,13 @@ namespace Cleaner.Win.Clean
 					// Retry starts again over every key. Abort cancels the run. Ignore keeps
 					// whatever text was already appended and goes on.
 					bool retry = true;
+					var header = textBackup.Length;
 					while (retry)
 					{
 						try
 						{
+							// A retry drops what the failed attempt appended.
+							textBackup.Length = header;
 							foreach (var keyInfo in info)
 							{
 								var textKey = backuper.Backup(keyInfo);
@@ -101,7 +104,7 @@ namespace Cleaner.Win.Clean
 						}
 					}
 
-                    var saveDialog = new SaveFileDialog
+                    using (var saveDialog = new SaveFileDialog
                     {
                         DefaultExt = "reg",
                         FileName = string.Format("backup_{0}.reg", DateTime.Now.ToString("yyyyMMdd_HHmmss")),
@@ -111,7 +114,7 @@ namespace Cleaner.Win.Clean
                         Filter = ServiceLocator.CultureManager.GetString("RegistryBackupFilter"),
                         Title = ServiceLocator.CultureManager.GetString("RegistryBackupTitle"),
                         InitialDirectory = KnownFolder.GetKnownFolder("Documents")
-                    };
+                    })
 					if (saveDialog.ShowDialog(Application.OpenForms[0]) == DialogResult.OK)
 					{
 						// Regedit writes "Version 5.00" files as UTF-16, and Encoding.Unicode

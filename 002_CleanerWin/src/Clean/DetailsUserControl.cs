@@ -166,8 +166,10 @@ namespace Cleaner.Win.Clean
     private void TasksComboBox_SelectedIndexChanged(object sender, EventArgs e)
     {
       // Picking a category changes the shared current task. CurrentTaskChanged then refilters the
-      // list through Instance_CurrentTaskChanged.
-      CurrentTaskViewModel.Instance.CurrentTask = ((TaskResultViewModel)this.TasksComboBox.SelectedItem).Task;
+      // list through Instance_CurrentTaskChanged. A current task without results selects no
+      // entry, and leaves the current task as it is.
+      if (this.TasksComboBox.SelectedItem != null)
+        CurrentTaskViewModel.Instance.CurrentTask = ((TaskResultViewModel)this.TasksComboBox.SelectedItem).Task;
     }
 
     private void OnShowSummary()

@@ -151,7 +151,7 @@ namespace Cleaner.Win.Clean
                         var _top = top + 1;
                         // The warning icon follows the right edge of the checkbox, which changes
                         // width when the localized text changes.
-                        checkBox.SizeChanged += (s, e) => warningImage.Location = new Point(checkBox.Right, _top);
+                        checkBox.SizeChanged += (s, e) => warningImage.Location = new Point(checkBox.Right, _top + AutoScrollPosition.Y);
                         task.CheckedChanged += (s, e) =>
                                                    {
                                                        // Locations of child controls shift with the scroll

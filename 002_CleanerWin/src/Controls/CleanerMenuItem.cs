@@ -43,6 +43,13 @@ namespace Cleaner.Win.Controls
             InitText();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && ServiceLocator.CultureManager != null)
+                ServiceLocator.CultureManager.CurrentCultureChanged -= CultureManager_CurrentCultureChanged;
+            base.Dispose(disposing);
+        }
+
         private string _textKey;
         public string TextKey
         {

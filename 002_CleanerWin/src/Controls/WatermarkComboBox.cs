@@ -30,7 +30,7 @@ namespace Cleaner.Win.Controls
             public int cbSize;
             public RECT rcItem;
             public RECT rcButton;
-            public IntPtr stateButton;
+            public int stateButton;
             public IntPtr hwndCombo;
             public IntPtr hwndItem;
             public IntPtr hwndList;

@@ -182,6 +182,9 @@ namespace Cleaner.Win.Options
             {
                 components.Dispose();
             }
+            // The settings outlive this page, so it stops listening to them.
+            if (disposing && ServiceLocator.Settings != null)
+                ServiceLocator.Settings.Committed -= Settings_Committed;
             base.Dispose(disposing);
         }
 

@@ -92,6 +92,7 @@ namespace Cleaner.Win.Options
                 ServiceLocator.Settings.IgnoredFiles.Add(form.Item);
                 ServiceLocator.Settings.Save();
             }
+            form.Dispose();
         }
 
         private void AddButton_Click(object sender, EventArgs e)
@@ -103,6 +104,7 @@ namespace Cleaner.Win.Options
                 ServiceLocator.Settings.IgnoredFiles.Add(form.Item);
                 ServiceLocator.Settings.Save();
             }
+            form.Dispose();
         }
 
         private void RemoveButton_Click(object sender, EventArgs e)

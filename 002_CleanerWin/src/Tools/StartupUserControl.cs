@@ -107,6 +107,9 @@ namespace Cleaner.Win.Tools {
                     ServiceLocator.CultureManager.GetString(activate ? "ErrorActivatingEntry" : "ErrorDeactivatingEntry"),
                     Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error
                 );
+                // Once this check has been applied, the box goes back to the state the entry
+                // still has.
+                BeginInvoke(new Action(() => item.Checked = item.Model.Active));
                 return;
             }
             // Activating or deactivating changes which buttons apply to the selection.

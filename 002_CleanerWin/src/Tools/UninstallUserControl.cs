@@ -54,9 +54,9 @@ namespace Cleaner.Win.Tools
 
         private void UninstallUserControl_VisibleChanged(object sender, EventArgs e)
         {
-            // _visible still holds the value from the previous event. A rescan is queued only when
-            // that earlier state was visible.
-            if (_visible)
+            // _visible still holds the value from the previous event. A rescan is queued each time
+            // the control turns from hidden to visible, the first showing too.
+            if (Visible && !_visible)
                 ThreadPool.QueueUserWorkItem(s => FillResults());
 
             _visible = Visible;
@@ -302,6 +302,7 @@ namespace Cleaner.Win.Tools
                     if (key == null)
                     {
                         // Key does not exist => the product has been deleted
+                        r.Stop();
                         RegistryMonitors.Remove(r);
                         try
                         {
@@ -643,14 +644,14 @@ namespace Cleaner.Win.Tools
                         result = string.Compare(x.Publisher, y.Publisher, StringComparison.CurrentCultureIgnoreCase);
                         break;
                     case 2:
-                        // Two undated products compare equal. An undated product against a dated
-                        // one is ordered by name.
+                        // Two undated products compare equal. An undated product comes before a
+                        // dated one.
                         if (!x.Installed.HasValue)
                             result = y.Installed.HasValue
-                                         ? string.Compare(x.Name, y.Name, StringComparison.CurrentCultureIgnoreCase)
+                                         ? -1
                                          : 0;
                         else if (!y.Installed.HasValue)
-                            result = string.Compare(x.Name, y.Name, StringComparison.CurrentCultureIgnoreCase);
+                            result = 1;
                         else
                             result = x.Installed.Value.CompareTo(y.Installed.Value);
                         break;
@@ -662,8 +663,7 @@ namespace Cleaner.Win.Tools
                         break;
                 }
 
-                // Descending negates every result, including the name-based results used for
-                // missing dates.
+                // Descending negates every result, including the order of missing dates.
                 return Order == SortOrder.Ascending ? result : -result;
             }
 

@@ -11,7 +11,8 @@ namespace Cleaner.Lib.Task.Custom {
                 ServiceLocator.Log.Debug("Cleaning IE autocomplete history.");
                 // This blocks until rundll32 exits. The argument 16 is passed to
                 // ClearMyTracksByProcess as is.
-                Process.Start(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), "rundll32.exe"), "inetcpl.cpl,ClearMyTracksByProcess 16").WaitForExit();
+                using (var process = Process.Start(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), "rundll32.exe"), "inetcpl.cpl,ClearMyTracksByProcess 16"))
+                    process.WaitForExit();
             }
             catch(Exception e) {
                 ServiceLocator.Log.Debug("Error cleaning IE autocomplete: {0}.", e);

@@ -15,8 +15,8 @@ namespace Cleaner.Lib.Task.Custom
                 ServiceLocator.Log.Debug("Cleaning IE passwords.");
                 // Runs the control panel clear routine with flag 32 and waits, so the result is
                 // known before the next item runs.
-                Process process = Process.Start(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), "rundll32.exe"), "inetcpl.cpl,ClearMyTracksByProcess 32");
-                process.WaitForExit();
+                using (Process process = Process.Start(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), "rundll32.exe"), "inetcpl.cpl,ClearMyTracksByProcess 32"))
+                    process.WaitForExit();
             }
             catch (Exception e)
             {

@@ -30,6 +30,9 @@ namespace Cleaner.Win.Helpers.Taskbar
             IObjectArray poa);
 
         [PreserveSig]
+        HResult AppendKnownCategory(int category);
+
+        [PreserveSig]
         HResult AddUserTasks(
             [MarshalAs(UnmanagedType.Interface)]
             IObjectArray poa);

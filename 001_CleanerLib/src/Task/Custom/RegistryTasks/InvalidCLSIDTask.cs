@@ -164,7 +164,7 @@ namespace Cleaner.Lib.Task.Custom.RegistryTasks
 															{
 																TypeLib = match.Value,
 																Task = task,
-																CLSID = key.GetValue("") as string,
+																CLSID = clsidName,
 																Info = new RegistryInfo(@"HKCR\CLSID\" + clsidName, reg)
 															});
 														}
