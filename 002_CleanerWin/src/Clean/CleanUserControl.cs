@@ -189,7 +189,9 @@ namespace Cleaner.Win.Clean
 			}
 			// The executor outlives this control, so it stops listening to it.
 			if (disposing && ServiceLocator.TaskExecutor is NotifyPropertyChanged executor)
+			{
 				executor.PropertyChanged -= TaskExecutor_PropertyChanged;
+			}
 			base.Dispose(disposing);
 		}
 

@@ -169,7 +169,9 @@ namespace Cleaner.Win.Clean
       // list through Instance_CurrentTaskChanged. A current task without results selects no
       // entry, and leaves the current task as it is.
       if (this.TasksComboBox.SelectedItem != null)
+      {
         CurrentTaskViewModel.Instance.CurrentTask = ((TaskResultViewModel)this.TasksComboBox.SelectedItem).Task;
+      }
     }
 
     private void OnShowSummary()

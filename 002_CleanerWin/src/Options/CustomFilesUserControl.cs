@@ -184,7 +184,9 @@ namespace Cleaner.Win.Options
             }
             // The settings outlive this page, so it stops listening to them.
             if (disposing && ServiceLocator.Settings != null)
+            {
                 ServiceLocator.Settings.Committed -= Settings_Committed;
+            }
             base.Dispose(disposing);
         }
 

@@ -20,8 +20,10 @@ namespace Cleaner.Win.Options
                 components.Dispose();
             }
             // The settings outlive this page, so it stops listening to them.
-            if (disposing && Cleaner.Lib.Helper.ServiceLocator.Settings != null)
+            if(disposing && Cleaner.Lib.Helper.ServiceLocator.Settings != null)
+            {
                 Cleaner.Lib.Helper.ServiceLocator.Settings.Committed -= Settings_Committed;
+            }
             base.Dispose(disposing);
         }
 
