@@ -52,11 +52,7 @@ namespace Cleaner.Tests
                 var tabs = Find<TabControl>(form, "MainTabControl").TabPages.Cast<TabPage>().Select(t => t.Text);
                 Assert.Equal(new[] { "Cleaner", "Tools", "Options" }, tabs);
                 Assert.Equal(new[] { "Windows", "Registry", "Applications" }.OrderBy(a => a), Find<TabControl>(form, "TaskAreaTabControl").TabPages.Cast<TabPage>().Select(t => t.Text).OrderBy(a => a));
-                for (int i = 0; i < 300 && Find<Label>(form, "OSLabel").Text == ""; i++)
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(10);
-                }
+                WaitFor(() => Find<Label>(form, "OSLabel").Text != "");
                 Assert.Equal(Specs.OS, Find<Label>(form, "OSLabel").Text);
 
                 // Details of a task that found nothing: no category is chosen and no row shown.

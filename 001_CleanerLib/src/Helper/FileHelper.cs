@@ -43,6 +43,15 @@ namespace Cleaner.Lib.Helper
         }
 
         /// <summary>
+        /// Whether path is folder itself or lies under it, without regard to case; a path that
+        /// merely starts with the same text, such as "C:\Temp2" for "C:\Temp", is not.
+        /// </summary>
+        public static bool IsSameOrUnder(string path, string folder)
+        {
+            return path.Equals(folder, StringComparison.OrdinalIgnoreCase) || path.StartsWith(folder.TrimEnd('\\', '/') + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
         /// A drive path (C:\x), a UNC path or an absolute path of this system.
         /// </summary>
         public static bool IsRooted(string path)

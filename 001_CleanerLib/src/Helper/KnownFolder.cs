@@ -361,7 +361,7 @@ namespace Cleaner.Lib.Helper
             if (string.IsNullOrEmpty(path))
                 return false;
             var cleanedPath = path.TrimEnd('\\');
-            return CriticalFolders.Any(f => cleanedPath.Equals(f, StringComparison.OrdinalIgnoreCase) || cleanedPath.StartsWith(f + System.IO.Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase));
+            return CriticalFolders.Any(f => FileHelper.IsSameOrUnder(cleanedPath, f));
         }
 
     }

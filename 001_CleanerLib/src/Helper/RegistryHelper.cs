@@ -50,8 +50,10 @@ namespace Cleaner.Lib.Helper
         /// </summary>
         public static RegistryKey OpenSubKey(RegistryKey parentKey, string subKeyName, RegWow64Options options = RegWow64Options.None, RegistryRights rights = RegistryRights.ReadKey)
         {
+            // Only these rights write; ReadKey and WriteKey share the read-control bit.
+            var writable = (rights & (RegistryRights.SetValue | RegistryRights.CreateSubKey | RegistryRights.Delete)) != 0;
             if (IsMono)
-                return parentKey?.OpenSubKey(ViewPath(parentKey, subKeyName, options), (rights & (RegistryRights.SetValue | RegistryRights.CreateSubKey | RegistryRights.Delete)) != 0);
+                return parentKey?.OpenSubKey(ViewPath(parentKey, subKeyName, options), writable);
 
             // A null parent yields null instead of an exception, and so does a parent whose handle
             // is zero.
@@ -67,7 +69,7 @@ namespace Cleaner.Lib.Helper
 
             // ownsHandle is true, so disposing the returned key closes the handle RegOpenKeyEx
             // opened.
-            return PointerToRegistryKey(handle, (rights & (RegistryRights.SetValue | RegistryRights.CreateSubKey | RegistryRights.Delete)) != 0, true);
+            return PointerToRegistryKey(handle, writable, true);
         }
 
         public static IntPtr GetRegistryKeyHandle(RegistryKey registryKey)

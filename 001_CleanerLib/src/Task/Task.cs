@@ -205,7 +205,7 @@ namespace Cleaner.Lib.Task
                 IEnumerable<string> ignoredFiles = ServiceLocator.Settings.IgnoredFiles.Cast<string>();
                 // An ignored path hides itself and everything beneath it, but not a path that merely
                 // starts with the same text: "C:\\Temp" does not hide "C:\\Temp2".
-                return ignoredFiles.Any(i => fs.Info.FullName.Equals(i, StringComparison.OrdinalIgnoreCase) || fs.Info.FullName.StartsWith(i.TrimEnd('\\', '/') + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase));
+                return ignoredFiles.Any(i => FileHelper.IsSameOrUnder(fs.Info.FullName, i));
             }
 
             return false;
@@ -326,7 +326,7 @@ namespace Cleaner.Lib.Task
             // yields.
             var ignoreFiles = ignore?.ToArray();
 
-            foreach ( var f in glob.Expand().Where(f => ignoreFiles == null || !ignoreFiles.Any(i => f.FullName.Equals(i.FullName, StringComparison.OrdinalIgnoreCase) || f.FullName.StartsWith(i.FullName.TrimEnd('\\', '/') + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))) )
+            foreach ( var f in glob.Expand().Where(f => ignoreFiles == null || !ignoreFiles.Any(i => FileHelper.IsSameOrUnder(f.FullName, i.FullName))) )
                 yield return new FileSystemTaskResult()
                 {
                     Info = f,
