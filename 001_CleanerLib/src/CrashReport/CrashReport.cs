@@ -147,26 +147,26 @@ namespace Cleaner.Lib.CrashReport
 
         private void GatherSystemInfo()
         {
-            var toss = GetFirstInstance("Win32_OperatingSystem");
+            var operatingSystem = GetFirstInstance("Win32_OperatingSystem");
 
             // OS stays null when WMI returns no instance.
-            if (toss != null)
+            if (operatingSystem != null)
             {
                 OS = new OS();
-                this.OS.Name = (string)toss["Caption"];
-                this.OS.CodeSet = (string)toss["CodeSet"];
-                this.OS.CSDVersion = (string)toss["CSDVersion"];
-                this.OS.CountryCode = (string)toss["CountryCode"];
+                this.OS.Name = (string)operatingSystem["Caption"];
+                this.OS.CodeSet = (string)operatingSystem["CodeSet"];
+                this.OS.CSDVersion = (string)operatingSystem["CSDVersion"];
+                this.OS.CountryCode = (string)operatingSystem["CountryCode"];
                 // Stores the id so ToString can resolve it with FindSystemTimeZoneById.
                 this.OS.CurrentTimeZone = TimeZoneInfo.Local.Id;
                 // These casts unbox: uint64 properties arrive as ulong and uint32 as uint, and any
                 // other type throws InvalidCastException.
-                this.OS.FreePhysicalMemory = (ulong)toss["FreePhysicalMemory"];
-                this.OS.Locale = (string)toss["Locale"];
+                this.OS.FreePhysicalMemory = (ulong)operatingSystem["FreePhysicalMemory"];
+                this.OS.Locale = (string)operatingSystem["Locale"];
                 this.OS.OSArchitecture = Helper.OS.Is64BitOperatingSystem ? "64-bit" : "32-bit";
-                this.OS.OSLanguage = (uint)toss["OSLanguage"];
-                this.OS.TotalVisibleMemorySize = (ulong)toss["TotalVisibleMemorySize"];
-                this.OS.Version = (string)toss["Version"];
+                this.OS.OSLanguage = (uint)operatingSystem["OSLanguage"];
+                this.OS.TotalVisibleMemorySize = (ulong)operatingSystem["TotalVisibleMemorySize"];
+                this.OS.Version = (string)operatingSystem["Version"];
             }
             
             this.CLRVersion = Environment.Version.ToString();

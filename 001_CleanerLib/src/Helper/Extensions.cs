@@ -78,10 +78,10 @@ namespace Cleaner.Lib.Helper
         /// </summary>
         public static KeyValuePair<string, string> SplitAtLast(this String s, string val)
         {
-            var li = s.LastIndexOf(val);
-            if (li >= 0)
+            var index = s.LastIndexOf(val);
+            if (index >= 0)
             {
-                return new KeyValuePair<string, string>(s.Substring(0, li), s.Substring(li + val.Length));
+                return new KeyValuePair<string, string>(s.Substring(0, index), s.Substring(index + val.Length));
             }
             return new KeyValuePair<string, string>(s, "");
         }
@@ -92,11 +92,11 @@ namespace Cleaner.Lib.Helper
         /// </summary>
         public static IEnumerable<IEnumerable<T>> InBatches<T>(this IEnumerable<T> source, int batchSize)
         {
-            var rs = source;
-            while (rs.Any())
+            var rest = source;
+            while (rest.Any())
             {
-                yield return rs.Take(batchSize);
-                rs = rs.Skip(batchSize);
+                yield return rest.Take(batchSize);
+                rest = rest.Skip(batchSize);
             }
         }
 

@@ -41,44 +41,44 @@ namespace Cleaner.Lib.Helper
 
             // Every tag is exactly four characters, padded with a space where needed, so the
             // fields after it line up.
-            string et = "";
+            string tag = "";
             switch (eventType)
             {
                 case TraceEventType.Critical:
-                    et = "crit";
+                    tag = "crit";
                     break;
                 case TraceEventType.Error:
-                    et = "err ";
+                    tag = "err ";
                     break;
                 case TraceEventType.Information:
-                    et = "info";
+                    tag = "info";
                     break;
                 case TraceEventType.Resume:
-                    et = "res ";
+                    tag = "res ";
                     break;
                 case TraceEventType.Start:
-                    et = "strt";
+                    tag = "strt";
                     break;
                 case TraceEventType.Stop:
-                    et = "stop";
+                    tag = "stop";
                     break;
                 case TraceEventType.Suspend:
-                    et = "susp";
+                    tag = "susp";
                     break;
                 case TraceEventType.Transfer:
-                    et = "tran";
+                    tag = "tran";
                     break;
                 case TraceEventType.Verbose:
-                    et = "verb";
+                    tag = "verb";
                     break;
                 case TraceEventType.Warning:
-                    et = "warn";
+                    tag = "warn";
                     break;
                 default:
-                    et = "dflt";
+                    tag = "dflt";
                     break;
             }
-            sb.Append(et);
+            sb.Append(tag);
 
             if ((TraceOutputOptions & TraceOptions.Callstack) == TraceOptions.Callstack)
             {

@@ -33,11 +33,11 @@ namespace Cleaner.Lib.Helper
                  case ExpressionType.MemberAccess:
                     {
                        var memberExpression = (MemberExpression)expression;
-                       var getMemberName = GetMemberName(memberExpression.Expression);
-                       if (string.IsNullOrEmpty(getMemberName))
+                       var parentName = GetMemberName(memberExpression.Expression);
+                       if (string.IsNullOrEmpty(parentName))
                           return memberExpression.Member.Name;
                        else
-                          return getMemberName + '.' + memberExpression.Member.Name;
+                          return parentName + '.' + memberExpression.Member.Name;
                     }
                  case ExpressionType.Call:
                     return ((MethodCallExpression)expression).Method.Name;

@@ -194,15 +194,15 @@ namespace Cleaner.Lib.Task
             while (true)
             {
                 Task task = null;
-                int k;
+                int tasksTaken;
                 lock (_locker)
                 {
                     if (Tasks.Count > 0)
                     {
                         // Number of tasks already taken from the queue before this one, read under
                         // the same lock as the dequeue so two workers never get the same value;
-                        // with 10 tasks and 7 left, k is 3.
-                        k = NumTasks - Tasks.Count;
+                        // with 10 tasks and 7 left, it is 3.
+                        tasksTaken = NumTasks - Tasks.Count;
                         task = Tasks.Dequeue();
                     }
                     else
@@ -220,7 +220,7 @@ namespace Cleaner.Lib.Task
                 }
 
                 StartingTaskProgress startingTaskProgress = new StartingTaskProgress { Task = task };
-                worker.ReportProgress(k, startingTaskProgress);
+                worker.ReportProgress(tasksTaken, startingTaskProgress);
 
                 // ToList forces the whole result sequence on the worker thread, so no task work is
                 // deferred to the thread that handles progress.
@@ -235,7 +235,7 @@ namespace Cleaner.Lib.Task
                 }
 
                 FinishedTaskProgress finishedTaskProgress = new FinishedTaskProgress { Task = task, Results = taskResults };
-                worker.ReportProgress(k, finishedTaskProgress);
+                worker.ReportProgress(tasksTaken, finishedTaskProgress);
             }
         }
 
@@ -287,7 +287,7 @@ namespace Cleaner.Lib.Task
                 return;
             }
             Cancelled = false;
-            // Taken from the list before queueing so that the k computed by workers counts from
+            // Taken from the list before queueing so that the count of tasks taken by workers counts from
             // zero.
             NumTasks = tasks.Count;
             lock (_locker)

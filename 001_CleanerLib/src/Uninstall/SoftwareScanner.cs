@@ -81,7 +81,7 @@ namespace Cleaner.Lib.Uninstall
 							var uninstallString = sk.GetValue("UninstallString") as string;
 							var windowsInstaller = sk.GetValue("WindowsInstaller") as int?;
 							var parentKeyName = sk.GetValue("ParentKeyName") as string;
-							var systemCompoment = sk.GetValue("SystemComponent") as int?;
+							var systemComponent = sk.GetValue("SystemComponent") as int?;
 
 							// Entries with no display name, no uninstall command unless Windows
 							// Installer owns them, a parent entry, or a nonzero SystemComponent
@@ -89,7 +89,7 @@ namespace Cleaner.Lib.Uninstall
 							if (string.IsNullOrEmpty(name)) continue;
 							if (string.IsNullOrEmpty(uninstallString) && windowsInstaller != 1) continue;
 							if (!string.IsNullOrEmpty(parentKeyName)) continue;
-							if (systemCompoment.HasValue && systemCompoment != 0) continue;
+							if (systemComponent.HasValue && systemComponent != 0) continue;
 
 							var product = new SoftwareProduct
 								{
@@ -160,18 +160,18 @@ namespace Cleaner.Lib.Uninstall
 								{
 									// Joins the two 32-bit halves into one 64-bit FILETIME tick
 									// count before conversion to local time.
-									var ll = ((long)ft.dwHighDateTime << 32) + ft.dwLowDateTime;
-									var dt = DateTime.FromFileTime(ll);
+									var fileTime = ((long)ft.dwHighDateTime << 32) + ft.dwLowDateTime;
+									var dt = DateTime.FromFileTime(fileTime);
 									product.Installed = dt;
 								}
 							}
 							// Installed.
 
 							// Size.
-							var estimantedSize = sk.GetValue("EstimatedSize") as int?;
-							if (estimantedSize != null)
+							var estimatedSize = sk.GetValue("EstimatedSize") as int?;
+							if (estimatedSize != null)
 							{
-								product.Size = (int)estimantedSize;
+								product.Size = (int)estimatedSize;
 							}
 							// Size.
 
@@ -217,25 +217,25 @@ namespace Cleaner.Lib.Uninstall
 							if (sk == null) continue;
 
 							// Guid
-							var guidString1 = DecryptGuid(keyName);
+							var guidString = DecryptGuid(keyName);
 							// Keys that are not 32 characters are skipped before the Guid
 							// constructor could throw.
-							if (guidString1 == null) continue;
-							var guid = new Guid(guidString1);
+							if (guidString == null) continue;
+							var guid = new Guid(guidString);
 
 
 							SoftwareProduct entry;
 							// Braces are added because uninstall subkeys store product codes in
 							// braced form.
-							var guidString2 = "{" + guid.ToString() + "}";
-							if (!products.TryGetValue(guidString2, out entry)) continue;
+							var productCode = "{" + guid.ToString() + "}";
+							if (!products.TryGetValue(productCode, out entry)) continue;
 							// Guid.
 
 							// Icon.
 							if (!string.IsNullOrEmpty(entry.Icon)) continue;
-							var proudctIco = sk.GetValue("ProductIcon") as string;
-							if (string.IsNullOrEmpty(proudctIco)) continue;
-							GetIcon(systemX86, system, entry, proudctIco);
+							var productIcon = sk.GetValue("ProductIcon") as string;
+							if (string.IsNullOrEmpty(productIcon)) continue;
+							GetIcon(systemX86, system, entry, productIcon);
 							// Icon.
 						}
 					}
