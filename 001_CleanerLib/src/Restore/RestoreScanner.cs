@@ -17,8 +17,8 @@ namespace Cleaner.Lib.Restore
 
             try
             {
-                var srSearcher = new ManagementClass(@"\\.\root\default", "systemrestore", new ObjectGetOptions());
-                var allInstances = srSearcher.GetInstances();
+                var systemRestore = new ManagementClass(@"\\.\root\default", "systemrestore", new ObjectGetOptions());
+                var allInstances = systemRestore.GetInstances();
                 foreach (ManagementObject item in allInstances)
                 {
                     var description = item["Description"] as string;

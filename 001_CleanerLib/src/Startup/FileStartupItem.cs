@@ -91,8 +91,8 @@ namespace Cleaner.Lib.Startup
                 return;
             }
 
-            var uninstallKey = new RegistryInfo(@"HKLM\SOFTWARE\Microsoft", RegistryHelper.RegWow64Options.None);
-            using (var rk = uninstallKey.Open(RegistryRights.QueryValues |
+            var microsoftKey = new RegistryInfo(@"HKLM\SOFTWARE\Microsoft", RegistryHelper.RegWow64Options.None);
+            using (var rk = microsoftKey.Open(RegistryRights.QueryValues |
                 RegistryRights.CreateSubKey |
                 RegistryRights.EnumerateSubKeys |
                 RegistryRights.Notify |
@@ -120,8 +120,8 @@ namespace Cleaner.Lib.Startup
                 }
                 else
                 {
-                    ServiceLocator.Log.Warn("Cannot open {0}.", uninstallKey.FullKeyPhysical);
-                    throw new InvalidOperationException(string.Format("Cannot open {0}.", uninstallKey.FullKeyPhysical));
+                    ServiceLocator.Log.Warn("Cannot open {0}.", microsoftKey.FullKeyPhysical);
+                    throw new InvalidOperationException(string.Format("Cannot open {0}.", microsoftKey.FullKeyPhysical));
                 }
             }
 

@@ -74,8 +74,8 @@ namespace Cleaner.Lib.Startup
 
             // The disabled record is written under HKLM even for HKCU run keys, so disabling needs
             // write access to HKLM.
-            var uninstallKey = new RegistryInfo(@"HKLM\SOFTWARE\Microsoft", RegistryHelper.RegWow64Options.None);
-            using (var rk = uninstallKey.Open(RegistryRights.QueryValues |
+            var microsoftKey = new RegistryInfo(@"HKLM\SOFTWARE\Microsoft", RegistryHelper.RegWow64Options.None);
+            using (var rk = microsoftKey.Open(RegistryRights.QueryValues |
                 RegistryRights.CreateSubKey |
                 RegistryRights.EnumerateSubKeys |
                 RegistryRights.Notify |
@@ -105,8 +105,8 @@ namespace Cleaner.Lib.Startup
                 }
                 else
                 {
-                    ServiceLocator.Log.Warn("Cannot open {0}.", uninstallKey.FullKeyPhysical);
-                    throw new InvalidOperationException(string.Format("Cannot open {0}.", uninstallKey.FullKeyPhysical));
+                    ServiceLocator.Log.Warn("Cannot open {0}.", microsoftKey.FullKeyPhysical);
+                    throw new InvalidOperationException(string.Format("Cannot open {0}.", microsoftKey.FullKeyPhysical));
                 }
             }
 

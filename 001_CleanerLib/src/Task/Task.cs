@@ -141,24 +141,24 @@ namespace Cleaner.Lib.Task
                 if ( DetectKeys != null )
                 {
                     hasStrategies = true;
-                    foreach ( RegistryInfo g in DetectKeys )
+                    foreach ( RegistryInfo k in DetectKeys )
                     {
                         // The physical key path is used as the cache key, so two RegistryInfo
                         // objects naming the same key share one entry.
-                        if ( CachedKeys.TryGetValue(g.FullKeyPhysical, out bool cachedResult) && cachedResult )
+                        if ( CachedKeys.TryGetValue(k.FullKeyPhysical, out bool cachedResult) && cachedResult )
                         {
                             _canRun = true;
                             return true;
                         }
 
-                        if ( g.Exists )
+                        if ( k.Exists )
                         {
-                            CachedKeys[g.FullKeyPhysical] = true;
+                            CachedKeys[k.FullKeyPhysical] = true;
                             _canRun = true;
                             return true;
                         }
                         else
-                            CachedKeys[g.FullKeyPhysical] = false;
+                            CachedKeys[k.FullKeyPhysical] = false;
                     }
                 }
 

@@ -54,9 +54,9 @@ namespace Cleaner.Lib.Task {
                 if(_canRun != null)
                     return _canRun.Value;
 
-                var someDetectMatched = false;
+                var hasStrategies = false;
                 if(DetectPatterns != null) {
-                    someDetectMatched = true;
+                    hasStrategies = true;
                     foreach(var g in DetectPatterns)  {
                         // A cached false moves on to the next pattern instead of returning,
                         // because another pattern or detector may still match.
@@ -77,7 +77,7 @@ namespace Cleaner.Lib.Task {
                 }
 
                 if(DetectKeys != null) {
-                    someDetectMatched = true;
+                    hasStrategies = true;
                     foreach(var k in DetectKeys) {
                         // Keys are cached by their physical path, so two entries that resolve to
                         // the same physical key share one result.
@@ -98,7 +98,7 @@ namespace Cleaner.Lib.Task {
                 }
 
                 if(DetectOS != null) {
-                    someDetectMatched = true;
+                    hasStrategies = true;
                     
                     if(DetectOS.Value) {
                         _canRun = true;
@@ -108,7 +108,7 @@ namespace Cleaner.Lib.Task {
 
                 // This is reached only when no detector matched. Setting any detector, even an
                 // empty list, turns the default from run into don't run.
-                _canRun = !someDetectMatched;
+                _canRun = !hasStrategies;
                 return _canRun.Value;
             }
         }

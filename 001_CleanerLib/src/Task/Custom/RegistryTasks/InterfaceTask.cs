@@ -88,11 +88,11 @@ namespace Cleaner.Lib.Task.Custom.RegistryTasks
 									}
 
 									string typeLibCls = null;
-									using (RegistryKey psKey = RegistryHelper.OpenSubKey(key, "TypeLib", reg, RegistryRights.ExecuteKey))
+									using (RegistryKey typeLibClsKey = RegistryHelper.OpenSubKey(key, "TypeLib", reg, RegistryRights.ExecuteKey))
 									{
-										if (psKey != null)
+										if (typeLibClsKey != null)
 										{
-											typeLibCls = psKey.GetValue("") as string;
+											typeLibCls = typeLibClsKey.GetValue("") as string;
 										}
 									}
 

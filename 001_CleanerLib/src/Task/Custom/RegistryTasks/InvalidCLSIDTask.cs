@@ -146,11 +146,11 @@ namespace Cleaner.Lib.Task.Custom.RegistryTasks
 									}
 									// The type library check runs independently of the server
 									// check, so one CLSID can produce two results.
-									using (RegistryKey psKey = RegistryHelper.OpenSubKey(key, "TypeLib", reg, RegistryRights.ExecuteKey))
+									using (RegistryKey typeLibClsKey = RegistryHelper.OpenSubKey(key, "TypeLib", reg, RegistryRights.ExecuteKey))
 									{
-										if (psKey != null)
+										if (typeLibClsKey != null)
 										{
-											string typeLibCls = psKey.GetValue("") as string;
+											string typeLibCls = typeLibClsKey.GetValue("") as string;
 											if (!string.IsNullOrEmpty(typeLibCls))
 											{
 												Match match = clsidRegex.Match(typeLibCls);
