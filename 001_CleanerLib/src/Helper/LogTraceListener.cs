@@ -120,8 +120,7 @@ namespace Cleaner.Lib.Helper
         /// </summary>
         public LogTraceListener(string name)
         {
-            var sw = new StreamWriter(name, true);
-            Writer = sw;
+            Writer = new StreamWriter(name, true);
         }
     }
 }

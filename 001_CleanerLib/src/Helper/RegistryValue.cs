@@ -54,8 +54,7 @@ namespace Cleaner.Lib.Helper
                 string[] bytes = Value.Select(v => v.ToString("x2")).ToArray();
                 int offset = sb.Length;
                 for (int i = 0; i < bytes.Length; i++) {
-                    string hex = bytes[i];
-                    sb.Append(hex);
+                    sb.Append(bytes[i]);
                     sb.Append(",");
                     offset += 3;
                     // Past about 76 columns the line continues after a trailing backslash with a

@@ -257,10 +257,7 @@ namespace Cleaner.Lib.Task
 		{
 			get
 			{
-				var path = ToString();
-				var i = path.SplitAtLast(@"\");
-				var key = i.Key;
-				return new RegistryInfo(key, Option);
+				return new RegistryInfo(ToString().SplitAtLast(@"\").Key, Option);
 			}
 		}
 
@@ -271,8 +268,7 @@ namespace Cleaner.Lib.Task
 				if (Val == null)
 				{
 					var path = ToString();
-					var i = path.SplitAtLast(@"\");
-					var key = i.Value;
+					var key = path.SplitAtLast(@"\").Value;
 
 					// A single backslash means the key sits directly under the hive, so it is
 					// deleted from the hive root.

@@ -202,10 +202,9 @@ namespace Cleaner.Lib.Task
         {
             if ( r is FileSystemTaskResult fs )
             {
-                IEnumerable<string> ignoredFiles = ServiceLocator.Settings.IgnoredFiles.Cast<string>();
                 // An ignored path hides itself and everything beneath it, but not a path that merely
                 // starts with the same text: "C:\\Temp" does not hide "C:\\Temp2".
-                return ignoredFiles.Any(i => FileHelper.IsSameOrUnder(fs.Info.FullName, i));
+                return ServiceLocator.Settings.IgnoredFiles.Any(i => FileHelper.IsSameOrUnder(fs.Info.FullName, i));
             }
 
             return false;

@@ -255,10 +255,9 @@ namespace Cleaner.Lib.Task
         /// NumTasks of zero gives a NaN cast, but then no task ever finishes so this is never
         /// called.
         /// </summary>
-        private int CalculatePercentage(int i)
+        private int CalculatePercentage(int finished)
         {
-            int result = (int)(((double)i / NumTasks) * 100);
-            return result;
+            return (int)(((double)finished / NumTasks) * 100);
         }
 
         public Queue<Task> Tasks { get; private set; }

@@ -161,8 +161,7 @@ namespace Cleaner.Lib.Uninstall
 									// Joins the two 32-bit halves into one 64-bit FILETIME tick
 									// count before conversion to local time.
 									var fileTime = ((long)ft.dwHighDateTime << 32) + ft.dwLowDateTime;
-									var dt = DateTime.FromFileTime(fileTime);
-									product.Installed = dt;
+									product.Installed = DateTime.FromFileTime(fileTime);
 								}
 							}
 							// Installed.
@@ -203,8 +202,8 @@ namespace Cleaner.Lib.Uninstall
 			// products.
 			foreach (var regKey in new RegistryInfo[]
 				{
-					new RegistryInfo(string.Format(@"HKCR\Installer\Products")),
-					new RegistryInfo(string.Format(@"HKCU\Software\Microsoft\Installer\Products")),
+					new RegistryInfo(@"HKCR\Installer\Products"),
+					new RegistryInfo(@"HKCU\Software\Microsoft\Installer\Products"),
 				})
 			{
 				using (RegistryKey rk = regKey.Open())
