@@ -188,12 +188,12 @@ namespace Cleaner.Lib.Helper
             byte[] bytes;
             switch (key.GetValueKind(name))
             {
-                case RegistryValueKind.String: type = 1; bytes = Encoding.Unicode.GetBytes((string)data + "\0"); break;
-                case RegistryValueKind.ExpandString: type = 2; bytes = Encoding.Unicode.GetBytes((string)data + "\0"); break;
-                case RegistryValueKind.DWord: type = 4; bytes = BitConverter.GetBytes((int)data); break;
-                case RegistryValueKind.QWord: type = 11; bytes = BitConverter.GetBytes((long)data); break;
-                case RegistryValueKind.MultiString: type = 7; bytes = Encoding.Unicode.GetBytes(string.Concat(((string[])data).Select(v => v + "\0")) + "\0"); break;
-                default: type = 3; bytes = (byte[])data; break;
+                case RegistryValueKind.String: type = (int)RegistryValueKind.String; bytes = Encoding.Unicode.GetBytes((string)data + "\0"); break;
+                case RegistryValueKind.ExpandString: type = (int)RegistryValueKind.ExpandString; bytes = Encoding.Unicode.GetBytes((string)data + "\0"); break;
+                case RegistryValueKind.DWord: type = (int)RegistryValueKind.DWord; bytes = BitConverter.GetBytes((int)data); break;
+                case RegistryValueKind.QWord: type = (int)RegistryValueKind.QWord; bytes = BitConverter.GetBytes((long)data); break;
+                case RegistryValueKind.MultiString: type = (int)RegistryValueKind.MultiString; bytes = Encoding.Unicode.GetBytes(string.Concat(((string[])data).Select(v => v + "\0")) + "\0"); break;
+                default: type = (int)RegistryValueKind.Binary; bytes = (byte[])data; break;
             }
             return new RegistryValue { Type = type, Value = bytes, Name = name };
         }

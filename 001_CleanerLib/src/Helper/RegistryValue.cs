@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using Microsoft.Win32;
 
 namespace Cleaner.Lib.Helper
 {
@@ -25,8 +26,8 @@ namespace Cleaner.Lib.Helper
                 name = name.Replace(@"""", @"\""");
                 sb.AppendFormat(@"""{0}""=", name);
             }
-            if (Type == 1) {
-                // Type 1 holds UTF-16 text. It is cut at the first two-byte zero on an even offset
+            if (Type == (int)RegistryValueKind.String) {
+                // A string is UTF-16 text. It is cut at the first two-byte zero on an even offset
                 // and then escaped. Fewer than 2 bytes gives "".
                 if (Value.Length < 2) {
                     sb.Append(@"""""");
@@ -40,14 +41,14 @@ namespace Cleaner.Lib.Helper
                     s = s.Replace(@"""", @"\""");
                     sb.AppendFormat(@"""{0}""", s);
                 }
-            } else if (Type == 4 && Value.Length == 4) {
+            } else if (Type == (int)RegistryValueKind.DWord && Value.Length == 4) {
                 sb.Append(@"dword:");
                 Value.Reverse().Select(v => v.ToString("x2")).Each(v => sb.Append(v));
             } else {
-                // Other types are written as comma-separated hex bytes. Type 3 is written as plain
-                // "hex:", and other types add the type number, e.g. type 7 gives "hex(7):".
+                // Other types are written as comma-separated hex bytes. Binary data is written as
+                // plain "hex:", and other types add the type number, e.g. type 7 gives "hex(7):".
                 sb.Append(@"hex");
-                if (Type != 3)
+                if (Type != (int)RegistryValueKind.Binary)
                     sb.AppendFormat("({0:x})", Type);
                 sb.Append(":");
 
