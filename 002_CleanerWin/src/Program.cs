@@ -44,12 +44,12 @@ namespace Cleaner.Win
                             File.WriteAllText("Tasks.original.conf", content, Encoding.UTF8);
                         }
 
-                        Assembly a = Assembly.GetEntryAssembly();
+                        Assembly assembly = Assembly.GetEntryAssembly();
                         // Matches names with one segment between "Lang." and ".txt".
-                        var rs = a.GetManifestResourceNames().Where(n => Regex.IsMatch(n, @"Lang\.[^.]+\.txt$"));
-                        foreach (var resource in rs)
+                        var languageResources = assembly.GetManifestResourceNames().Where(n => Regex.IsMatch(n, @"Lang\.[^.]+\.txt$"));
+                        foreach (var resource in languageResources)
                         {
-                            using (Stream lang = a.GetManifestResourceStream(resource))
+                            using (Stream lang = assembly.GetManifestResourceStream(resource))
                             {
                                 using (StreamReader reader = new StreamReader(lang))
                                 {

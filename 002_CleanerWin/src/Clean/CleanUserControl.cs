@@ -44,10 +44,10 @@ namespace Cleaner.Win.Clean
 				});
 			}
 
-			Load += CleanerUserControl_Load;
+			Load += CleanUserControl_Load;
 		}
 
-		private void CleanerUserControl_Load(object sender, EventArgs e)
+		private void CleanUserControl_Load(object sender, EventArgs e)
 		{
 			if (ServiceLocator.Running)
 			{

@@ -42,8 +42,8 @@ namespace Cleaner.Win.Clean
 		private bool Backup(IList<Task> tasks)
 		{
             // Only results from the last analysis of the tasks about to run count here.
-            var registryTasks = ServiceLocator.TaskExecutor.Results.Where(r => tasks.Contains(r.Key)).SelectMany(r => r.Value).OfType<RegistryTaskResult>();
-			if (registryTasks.Any())
+            var registryResults = ServiceLocator.TaskExecutor.Results.Where(r => tasks.Contains(r.Key)).SelectMany(r => r.Value).OfType<RegistryTaskResult>();
+			if (registryResults.Any())
 			{
                 var confirmation = MessageBoxEx.Show(Application.OpenForms[0], ServiceLocator.CultureManager.GetString("ConfirmRegistryBackup"), Application.ProductName, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
 				if (confirmation == DialogResult.Yes)
@@ -55,12 +55,12 @@ namespace Cleaner.Win.Clean
 					textBackup.AppendLine("Windows Registry Editor Version 5.00");
 					textBackup.AppendLine();
 
-					var sorted = registryTasks
+					var sorted = registryResults
 						.DistinctBy(r => r.Info.FullKeyPhysical)
 						.OrderBy(r => r.Info.FullKeyPhysical)
 						.ToArray();
 
-					var info = new List<RegistryInfo>();
+					var keys = new List<RegistryInfo>();
 					string prefix = null;
 					// Sorting puts a key before its subkeys. A subkey of the last kept key is
 					// skipped and left to its parent. The separator is appended to the prefix, so
@@ -70,7 +70,7 @@ namespace Cleaner.Win.Clean
 						var result = sorted[i];
 						if (prefix == null || !result.Info.FullKeyPhysical.StartsWith(prefix + "\\"))
 						{
-							info.Add(result.Info);
+							keys.Add(result.Info);
 							prefix = result.Info.FullKeyPhysical;
 						}
 					}
@@ -85,7 +85,7 @@ namespace Cleaner.Win.Clean
 						{
 							// A retry drops what the failed attempt appended.
 							textBackup.Length = header;
-							foreach (var keyInfo in info)
+							foreach (var keyInfo in keys)
 							{
 								var textKey = backuper.Backup(keyInfo);
 								textBackup.AppendLine(textKey);

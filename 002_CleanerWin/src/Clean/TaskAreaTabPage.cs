@@ -77,12 +77,12 @@ namespace Cleaner.Win.Clean
             // Check All is offered while any group is not fully checked; the other items need at
             // least one group that is not fully unchecked.
             CheckAllMenuItem.Enabled = Model.CanCheck(true);
-            var generalUncheck = Model.CanCheck(false);
-            UncheckAllMenuItem.Enabled = generalUncheck;
+            var canUncheck = Model.CanCheck(false);
+            UncheckAllMenuItem.Enabled = canUncheck;
             // Analyze and Clean follow the Uncheck All rule, so they are disabled when nothing in
             // the tab is checked.
-            AnalyzeMenuItem.Enabled = generalUncheck;
-            CleanMenuItem.Enabled = generalUncheck;
+            AnalyzeMenuItem.Enabled = canUncheck;
+            CleanMenuItem.Enabled = canUncheck;
         }
         #endregion
 
@@ -110,33 +110,33 @@ namespace Cleaner.Win.Clean
             var top = TopMargin;
             WarningToolTip = new ToolTip();
             var controls = new List<Control>();
-            foreach (var @group in Model.Groups)
+            foreach (var group in Model.Groups)
             {
                 var image = new Label
                 {
                     Text = "",
                     Image = new Bitmap(typeof(MainForm),
-                                       "Images.Icons." + @group.TaskGroup.Icon),
+                                       "Images.Icons." + group.TaskGroup.Icon),
                     Location = new Point(LeftMargin, top)
                 };
                 // The icon label is sized to its bitmap so that the task checkboxes can be
                 // indented by the image width.
                 image.Size = image.Image.Size;
-                var checkbox = new TaskGroupCheckBox(@group);
-                checkbox.Location = new Point(LeftMargin + image.Width + LeftMargin, top);
+                var groupCheckBox = new TaskGroupCheckBox(group);
+                groupCheckBox.Location = new Point(LeftMargin + image.Width + LeftMargin, top);
 
                 // The icon is nudged down one pixel to line up with the checkbox text.
                 image.Location = new Point(LeftMargin, top+1);
                 controls.Add(image);
-                controls.Add(checkbox);
+                controls.Add(groupCheckBox);
 
-                top += checkbox.PreferredSize.Height;
+                top += groupCheckBox.PreferredSize.Height;
 
                 foreach (var task in group.Tasks)
                 {
-                    var checkBox = new TaskCheckBox(task);
-                    checkBox.Location = new Point(LeftMargin + image.Width + LeftMargin, top);
-                    controls.Add(checkBox);
+                    var taskCheckBox = new TaskCheckBox(task);
+                    taskCheckBox.Location = new Point(LeftMargin + image.Width + LeftMargin, top);
+                    controls.Add(taskCheckBox);
 
                     if (!string.IsNullOrEmpty(task.Task.Warning))
                     {
@@ -148,25 +148,25 @@ namespace Cleaner.Win.Clean
                         };
                         // The row's top is captured per task, so each handler keeps its own row
                         // position rather than the final value of the loop variable.
-                        var _top = top + 1;
+                        var rowTop = top + 1;
                         // The warning icon follows the right edge of the checkbox, which changes
                         // width when the localized text changes.
-                        checkBox.SizeChanged += (s, e) => warningImage.Location = new Point(checkBox.Right, _top + AutoScrollPosition.Y);
+                        taskCheckBox.SizeChanged += (s, e) => warningImage.Location = new Point(taskCheckBox.Right, rowTop + AutoScrollPosition.Y);
                         task.CheckedChanged += (s, e) =>
                                                    {
                                                        // Locations of child controls shift with the scroll
                                                        // offset, so the unscrolled top is adjusted by
                                                        // AutoScrollPosition.Y, which is zero or negative.
-                                                       warningImage.Top = _top + AutoScrollPosition.Y;
+                                                       warningImage.Top = rowTop + AutoScrollPosition.Y;
                                                        warningImage.Visible = ((TaskViewModel)s).Checked;
                                                    };
                         warningImage.Size = warningImage.Image.Size;
 
-                        AddCultureChangedToToTooltip(warningImage, task);
+                        AddCultureChangedToTooltip(warningImage, task);
                         WarningToolTip.SetToolTip(warningImage, ServiceLocator.CultureManager.GetString(task.Task.Warning));
                         controls.Add(warningImage);
                     }
-                    top += checkBox.PreferredSize.Height;
+                    top += taskCheckBox.PreferredSize.Height;
                 }
             }
             // The controls are added in one batch after layout, so the page is laid out only once.
@@ -177,7 +177,7 @@ namespace Cleaner.Win.Clean
         /// The tooltip text is looked up again on every culture change. Each call adds a handler
         /// that is never removed.
         /// </summary>
-        private void AddCultureChangedToToTooltip(Label warningImage, TaskViewModel task)
+        private void AddCultureChangedToTooltip(Label warningImage, TaskViewModel task)
         {
             ServiceLocator.CultureManager.CurrentCultureChanged += (s, e) =>
                                                    {

@@ -78,10 +78,10 @@ namespace Cleaner.Win.Clean
             // Check All is enabled unless the group is fully checked; indeterminate enables it.
             CheckAllMenuItem.Enabled = !Model.Checked.HasValue || Model.Checked.Value==false;
             // Uncheck All, Analyze and Clean are enabled unless the group is fully unchecked.
-            var generalUncheck = !Model.Checked.HasValue || Model.Checked.Value == true;
-            UncheckAllMenuItem.Enabled = generalUncheck;
-            AnalyzeMenuItem.Enabled = generalUncheck;
-            CleanMenuItem.Enabled = generalUncheck;
+            var canUncheck = !Model.Checked.HasValue || Model.Checked.Value == true;
+            UncheckAllMenuItem.Enabled = canUncheck;
+            AnalyzeMenuItem.Enabled = canUncheck;
+            CleanMenuItem.Enabled = canUncheck;
         }
         #endregion
 

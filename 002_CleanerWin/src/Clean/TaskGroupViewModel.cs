@@ -39,24 +39,24 @@ namespace Cleaner.Win.Clean
         private void ComputeChecked()
         {
             var checkedCount = Tasks.Count(t => t.Checked);
-            bool? _checked;
+            bool? computed;
             if (checkedCount == 0)
             {
-                _checked = false;
+                computed = false;
             }
             else if (checkedCount == Tasks.Count)
             {
-                _checked = true;
+                computed = true;
             }
             else
             {
-                _checked = null;
+                computed = null;
             }
             // Events are raised only on an actual change, which stops repeated notifications while
             // tasks are set in bulk.
-            if (_checked!=this._checked)
+            if (computed != _checked)
             {
-                this._checked = _checked;
+                _checked = computed;
                 OnPropertyChanged(() => Checked);
                 OnCheckedChanged();
             }

@@ -48,9 +48,9 @@ namespace Cleaner.Win.Tools
 
         private void FillResults()
         {
-            var query = RestoreScanner.Scan().ToArray().Select(s => new RestoreListViewItem(s)).ToArray();
+            var items = RestoreScanner.Scan().ToArray().Select(s => new RestoreListViewItem(s)).ToArray();
             RestoreListView.Items.Clear();
-            RestoreListView.Items.AddRange(query);
+            RestoreListView.Items.AddRange(items);
             ResizeColumnHeaders();
         }
 
@@ -212,13 +212,13 @@ namespace Cleaner.Win.Tools
         {
             public RestoreItem Model { get; set; }
 
-            public RestoreListViewItem(RestoreItem RestoreItem)
+            public RestoreListViewItem(RestoreItem restoreItem)
             {
-                Model = RestoreItem;
+                Model = restoreItem;
                 // The displayed date uses the current culture's format, but sorting uses
                 // CreationTime itself, so the order stays chronological whatever the format.
-                Text = RestoreItem.CreationTime.ToString();
-                SubItems.AddRange(new[] { RestoreItem.Description });
+                Text = restoreItem.CreationTime.ToString();
+                SubItems.AddRange(new[] { restoreItem.Description });
             }
 
         }

@@ -45,9 +45,9 @@ namespace Cleaner.Win.Tools {
                     }
                 }
             }
-            var itms = items.Select(s => new StartupListViewItem(s, StartupListView.SmallImageList)).ToArray();
+            var listItems = items.Select(s => new StartupListViewItem(s, StartupListView.SmallImageList)).ToArray();
             StartupListView.Items.Clear();
-            StartupListView.Items.AddRange(itms);
+            StartupListView.Items.AddRange(listItems);
             
             // A width of -1 sizes each column to its longest item text.
             ResizeColumnHeaders();

@@ -77,13 +77,13 @@ namespace Cleaner.Win.Tools
             // Magnifying glass and X
             var magnify = new CleanerLabel {Text = "", Image = new Bitmap(typeof (Program), "Images.search.png"), Location = new Point(SearchTextBox.Left + 4, SearchTextBox.Top + 3)};
             magnify.Size = magnify.Image.Size;
-            var x = new CleanerLabel { Text = "", Image = new Bitmap(typeof(Program), "Images.cross-small.png"), Location = new Point(SearchTextBox.Right - 4 - 16, SearchTextBox.Top + 3), Anchor = AnchorStyles.Top | AnchorStyles.Left};
-            x.Size = x.Image.Size;
-            x.Click += (s, ev) => SearchTextBox.Clear();
-            SearchPanel.Controls.AddRange(new CleanerLabel[] { magnify, x });
+            var cross = new CleanerLabel { Text = "", Image = new Bitmap(typeof(Program), "Images.cross-small.png"), Location = new Point(SearchTextBox.Right - 4 - 16, SearchTextBox.Top + 3), Anchor = AnchorStyles.Top | AnchorStyles.Left};
+            cross.Size = cross.Image.Size;
+            cross.Click += (s, ev) => SearchTextBox.Clear();
+            SearchPanel.Controls.AddRange(new CleanerLabel[] { magnify, cross });
             // The labels are brought to the front so they are drawn over the search text box.
             magnify.BringToFront();
-            x.BringToFront();
+            cross.BringToFront();
 
             // Images
             UninstallListView.SmallImageList = new ImageList() {ColorDepth = ColorDepth.Depth32Bit};
@@ -763,9 +763,9 @@ namespace Cleaner.Win.Tools
             private static bool CanFormatDate(DateTime? d)
             {
                 // Avoid exceptions with invalid dates
-                var swedish = CultureInfo.CurrentCulture.Calendar;
-                return d.HasValue && d.Value.Ticks >= swedish.MinSupportedDateTime.Ticks &&
-                       d.Value.Ticks <= swedish.MaxSupportedDateTime.Ticks;
+                var calendar = CultureInfo.CurrentCulture.Calendar;
+                return d.HasValue && d.Value.Ticks >= calendar.MinSupportedDateTime.Ticks &&
+                       d.Value.Ticks <= calendar.MaxSupportedDateTime.Ticks;
             }
         }
     }
