@@ -32,12 +32,11 @@ namespace Cleaner.Win
 
         private static ImageList BuildErrorImageList()
         {
-            var list = new ImageList
+            return new ImageList
             {
                 ColorDepth = ColorDepth.Depth32Bit,
                 Images = { new Bitmap(typeof(Program), "Images.error.png") }
             };
-            return list;
         }
 
     }

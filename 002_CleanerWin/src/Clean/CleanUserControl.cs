@@ -68,7 +68,7 @@ namespace Cleaner.Win.Clean
 
 			TopRightPanel.Controls.AddRange(new UserControl[] { ProgressUserControl, SummaryUserControl, DetailsUserControl });
 
-			((NotifyPropertyChanged)ServiceLocator.TaskExecutor).PropertyChanged += TaskExecutor_PropertyChanged;
+			ServiceLocator.TaskExecutor.PropertyChanged += TaskExecutor_PropertyChanged;
 		}
 
 		private void DetailsUserControl_ShowSummary(object sender, EventArgs e)

@@ -87,8 +87,7 @@ namespace Cleaner.Win.Clean
 							textBackup.Length = header;
 							foreach (var keyInfo in keys)
 							{
-								var textKey = backuper.Backup(keyInfo);
-								textBackup.AppendLine(textKey);
+								textBackup.AppendLine(backuper.Backup(keyInfo));
 							}
 							retry = false;
 						}

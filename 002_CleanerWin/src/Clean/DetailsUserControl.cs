@@ -112,8 +112,8 @@ namespace Cleaner.Win.Clean
 
       this.TasksComboBox.SelectedIndexChanged += this.TasksComboBox_SelectedIndexChanged;
 
-      this.DescriptionColumnHeader.Bind(h => h.Text, () => @ServiceLocator.CultureManager.GetString("DescriptionHeader"));
-      this.SizeColumnHeader.Bind(h => h.Text, () => @ServiceLocator.CultureManager.GetString("SizeHeader"));
+      this.DescriptionColumnHeader.Bind(h => h.Text, () => ServiceLocator.CultureManager.GetString("DescriptionHeader"));
+      this.SizeColumnHeader.Bind(h => h.Text, () => ServiceLocator.CultureManager.GetString("SizeHeader"));
 
       this.SearchTextBox.TextChanged += this.SearchTextBox_TextChanged;
 
@@ -276,9 +276,7 @@ namespace Cleaner.Win.Clean
 
     private void DetailsListView_ColumnClick(object sender, ColumnClickEventArgs e)
     {
-      int col = e.Column;
-
-      this.SortByColumn(col);
+      this.SortByColumn(e.Column);
     }
 
     /// <summary>

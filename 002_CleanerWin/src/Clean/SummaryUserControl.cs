@@ -126,8 +126,7 @@ namespace Cleaner.Win.Clean
 
 		private void SummaryListView_ColumnClick(object sender, ColumnClickEventArgs e)
 		{
-			int col = e.Column;
-			SortByColumn(col);
+			SortByColumn(e.Column);
 		}
 
 		/// <summary>
@@ -200,8 +199,7 @@ namespace Cleaner.Win.Clean
 										   .Where(r => !r.Error)
 										   .Sum(r => r.Size);
 			string key = ServiceLocator.TaskExecutor.ExecuteMode ? "SizeDeleted" : "SizeFound";
-			string text = string.Format(ServiceLocator.CultureManager.GetString(key), Specs.FormatSize((ulong) totalSize));
-			return text;
+			return string.Format(ServiceLocator.CultureManager.GetString(key), Specs.FormatSize((ulong) totalSize));
 		}
 
 		/// <summary>

@@ -45,8 +45,7 @@ namespace Cleaner.Win.Clean
         /// </summary>
         public IList<Task> GetTasks()
         {
-            var tasks = Groups.SelectMany(t => t.Tasks).Select(t => t.Task).Where(t => t.Enabled == true).ToList();
-            return tasks;
+            return Groups.SelectMany(t => t.Tasks).Select(t => t.Task).Where(t => t.Enabled == true).ToList();
         }
 
         public void Run()

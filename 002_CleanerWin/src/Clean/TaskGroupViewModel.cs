@@ -162,8 +162,7 @@ namespace Cleaner.Win.Clean
 
         IList<Task> GetTasks()
         {
-            var tasks = Tasks.Where(t => t.Task.Enabled == true).Select(t => t.Task).ToList();
-            return tasks;
+            return Tasks.Where(t => t.Task.Enabled == true).Select(t => t.Task).ToList();
         }
 
         public void Run()

@@ -35,8 +35,7 @@ namespace Cleaner.Win.Helpers
                     // icon is disposed in finally, so a second clone goes into the list; the
                     // native handle is destroyed there too.
                     icon = (Icon)Icon.FromHandle(handle).Clone();
-                    var iconClone = (Icon)icon.Clone();
-                    imageList.Images.Add(key, iconClone);
+                    imageList.Images.Add(key, (Icon)icon.Clone());
                     return true;
                 }
                 catch

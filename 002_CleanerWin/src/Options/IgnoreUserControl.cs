@@ -156,7 +156,7 @@ namespace Cleaner.Win.Options
         private void PopulateIgnoreList()
         {
             IgnoreListView.Items.Clear();
-            ListViewItem[] lvis = ServiceLocator.Settings.IgnoredFiles.Cast<string>().Select(i => new ListViewItem(i)).ToArray();
+            ListViewItem[] lvis = ServiceLocator.Settings.IgnoredFiles.Select(i => new ListViewItem(i)).ToArray();
             IgnoreListView.Items.AddRange(lvis);
             ResizeColumnHeaderWidths();
             CheckEnabled();

@@ -112,8 +112,7 @@ namespace Cleaner.Win.Tools
 
         private void RestoreListView_ColumnClick(object sender, ColumnClickEventArgs e)
         {
-            var col = e.Column;
-            SortByColumn(col);
+            SortByColumn(e.Column);
         }
 
         private void RestoreListView_SelectedIndexChanged(object sender, EventArgs e)

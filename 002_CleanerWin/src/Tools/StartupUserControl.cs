@@ -180,8 +180,7 @@ namespace Cleaner.Win.Tools {
         }
 
         void StartupListView_ColumnClick(object sender, ColumnClickEventArgs e) {
-            var col = e.Column;
-            SortByColumn(col);
+            SortByColumn(e.Column);
         }
 
         void StartupListView_SelectedIndexChanged(object sender, EventArgs e) {

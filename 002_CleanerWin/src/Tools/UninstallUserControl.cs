@@ -328,8 +328,7 @@ namespace Cleaner.Win.Tools
         private void UninstallListView_RetrieveVirtualItem(object sender, RetrieveVirtualItemEventArgs e)
         {
             // Products is index-aligned with the virtual list, so item N is always Products[N].
-            var item = Products[e.ItemIndex];
-            e.Item = item;
+            e.Item = Products[e.ItemIndex];
         }
 
         private void SearchTextBox_TextChanged(object sender, EventArgs e)
@@ -428,8 +427,7 @@ namespace Cleaner.Win.Tools
 
         private void UninstallListView_ColumnClick(object sender, ColumnClickEventArgs e)
         {
-            var col = e.Column;
-            SortByColumn(col);
+            SortByColumn(e.Column);
         }
 
         private void SortByColumn(int col)
