@@ -286,7 +286,7 @@ namespace Cleaner.Lib.Task
                 return;
             }
             Cancelled = false;
-            // Taken from the list before queueing so that the count of tasks taken by workers counts from
+            // Taken from the list before queueing so that the workers count the tasks taken from
             // zero.
             NumTasks = tasks.Count;
             lock (_locker)

@@ -188,9 +188,9 @@ namespace Cleaner.Win.Clean
 				components.Dispose();
 			}
 			// The executor outlives this control, so it stops listening to it.
-			if (disposing && ServiceLocator.TaskExecutor is NotifyPropertyChanged executor)
+			if (disposing && ServiceLocator.TaskExecutor != null)
 			{
-				executor.PropertyChanged -= TaskExecutor_PropertyChanged;
+				ServiceLocator.TaskExecutor.PropertyChanged -= TaskExecutor_PropertyChanged;
 			}
 			base.Dispose(disposing);
 		}
